@@ -1,0 +1,17 @@
+using System.Windows.Forms;
+
+
+using RalleNix.Interfaces;
+using RalleNix.Controls;
+using RalleNix.Miscellaneous;
+using RalleNix.Data;
+
+namespace RalleNix.Controls
+{
+    #region Event Definitions
+    /// <summary>
+    /// Passes the chosen category as an untyped object.
+    /// </summary>
+    public delegate void CategoryChanged(object sender, object category);
+    #endregion
+}

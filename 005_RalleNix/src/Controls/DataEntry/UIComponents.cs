@@ -1,0 +1,25 @@
+using System.Windows.Forms;
+
+
+using RalleNix.Interfaces;
+using RalleNix.Controls;
+using RalleNix.Miscellaneous;
+using RalleNix.Data;
+
+
+namespace RalleNix.Controls.DataEntry
+{
+    #region RenderedListHistoryText
+    /// <summary>
+    /// Raised when a rendered list supplies history text.
+    /// </summary>
+    public delegate void RenderedListHistoryText(object sender, RenderedListHistoryTextEventArgs e);
+    #endregion
+
+    #region RenderedListItemSelected
+    /// <summary>
+    /// Raised when an item in a data-entry rendered list is chosen.
+    /// </summary>
+    public delegate void RenderedListItemSelected(object sender, RenderedListEventArgs e);
+    #endregion
+}

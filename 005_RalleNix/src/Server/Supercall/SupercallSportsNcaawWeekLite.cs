@@ -1,0 +1,43 @@
+using System.IO;
+using System.Text;
+
+namespace RalleNix.Server.Supercall
+{
+	public class SupercallSportsNcaawWeekLite : SupercallSportsWeekLiteBase
+	{
+		#region Constructor
+
+		public SupercallSportsNcaawWeekLite() : base( "bs_ncaaw" ) {}
+
+		#endregion
+
+		#region SupercallSportsWeekLiteBase Overrides
+
+		/// <summary>
+		/// Joins the selected NCAAW conferences with commas and no trailing comma, for example
+		/// "A,B,C". An empty selection gives an empty string.
+		/// </summary>
+		protected override string GetSelectedConferences()
+		{
+			StringBuilder sbConferences = new StringBuilder();
+			// A short index covers at most 32767 conferences.
+			for ( short i = 0; i < Data.SportsSettings.Instance.NCAAWSelectedConferenceList.Count; i++ )
+			{
+				string conference = (string)Data.SportsSettings.Instance.NCAAWSelectedConferenceList[i];
+				sbConferences.Append( conference );
+				if ( i < Data.SportsSettings.Instance.NCAAWSelectedConferenceList.Count - 1 )
+					sbConferences.Append( "," );
+			}
+			return sbConferences.ToString();
+		}
+
+		protected override void ProcessWeeklyLite( Stream dataStream, ProxyServerBase psBase )
+		{
+			// The NCAAW cache is marked dirty only when the weekly load reports a change.
+			if ( Data.SportsCache.Instance.NCAAWWeeklyLite.LoadWeekLite( dataStream, psBase ) )
+				Data.SportsCache.Instance.SetDirty( "NCAAW" );
+		}
+
+		#endregion
+	}
+}
