@@ -301,7 +301,7 @@ namespace Assist.Forms
             {
                 switch (cni.Action)
                 {
-                    case CallNowItem.ActionType.GetDetail:
+                    case CallNowItem.ActionType.Info:
                         // When the detail has to be fetched first, the view changes later in the
                         // completion handler, so the open is not tracked here.
                         if (RequestInfo())
@@ -310,7 +310,7 @@ namespace Assist.Forms
                             SetViewType(MainForm.ViewTypes.CallNowItem);
                         }
                         break;
-                    case CallNowItem.ActionType.ShowAlert:
+                    case CallNowItem.ActionType.Message:
                         IProvideCommonService cs = Utility.CommonService;
                         if (cs != null)
                         {
@@ -318,12 +318,12 @@ namespace Assist.Forms
                             cs.DisplayAlert(this, cni.ActionInfo);
                         }
                         break;
-                    case CallNowItem.ActionType.Dial:
+                    case CallNowItem.ActionType.Phone:
                         // menuItemCall_Click dials the list handler's current selection, not cni
                         // directly.
                         menuItemCall_Click(this, null);
                         break;
-                    case CallNowItem.ActionType.PortfolioProduct:
+                    case CallNowItem.ActionType.Product:
                         IProvideCommonService cs2 = Utility.CommonService;
                         if (cs2 != null)
                         {
@@ -338,7 +338,7 @@ namespace Assist.Forms
                             }
                         }
                         break;
-                    case CallNowItem.ActionType.URL:
+                    case CallNowItem.ActionType.Url:
                         ChannelManagement.TrackAction("ASSIST", "OPEN_CNURL_" + cni.ListID);
                         Utility.BrowseToURL(cni.ActionInfo);
                         break;

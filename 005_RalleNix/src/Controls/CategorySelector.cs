@@ -13,5 +13,7 @@ namespace RalleNix.Controls
     /// Passes the chosen category as an untyped object.
     /// </summary>
     public delegate void CategoryChanged(object sender, object category);
+    public delegate void CategorySelected(object sender, object category);
+    public delegate void CategoryMore(object sender);
     #endregion
 }

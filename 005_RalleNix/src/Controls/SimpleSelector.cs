@@ -11,6 +11,8 @@ namespace RalleNix.Controls
 {
     #region Event Definitions
     public delegate void CustomFormChangeFocus(object sender, CustomFormChangeFocusArgs e);
+    public delegate void SelectorItemSelected(object sender, int newIndex);
+    public delegate void SelectorItemChanged(object sender, int newIndex);
 
     /// <summary>
     /// A selector that draws nothing itself; hit testing and rendering are delegated to the

@@ -7,6 +7,8 @@ using RalleNix.Interfaces;
 
 namespace RalleNix.Controls
 {
+	public delegate void NextStoryPage(object sender, int pageDir);
+
 	/// <summary>
 	/// Summary description for StoryViewer.
 	/// </summary>

@@ -7,6 +7,7 @@ using System.Windows.Forms;
 
 using Microsoft.WindowsMobile.Forms;
 using RalleNix.Miscellaneous;
+using PowerState = RalleNix.Miscellaneous.PowerState;
 using RalleNix.Data;
 using RalleNix.Interfaces;
 using RalleNix.util.logging;

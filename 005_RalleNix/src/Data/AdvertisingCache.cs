@@ -2,12 +2,14 @@ using System;
 using System.IO;
 using System.Text;
 using RalleNix.util.logging;
-
+using RalleNix.Server;
 using RalleNix.Miscellaneous;
 using System.Collections.Generic;
 using RalleNix.Interfaces;
 
 namespace RalleNix.Data {
+	public delegate void AdsRefreshed(object sender);
+
 	/// <summary>
 	/// Singleton cache of ads. Items and the rotation state are guarded by csItems. Content
 	/// refreshes once a day through TaskManager.

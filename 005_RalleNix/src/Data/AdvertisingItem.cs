@@ -4,7 +4,6 @@ using System.IO;
 using System.Drawing;
 using System.Windows.Forms;
 using RalleNix.Miscellaneous;
-using DriveByData;
 using RalleNix.util.logging;
 
 namespace RalleNix.Data

@@ -3,7 +3,6 @@ using System.IO;
 using RalleNix.util.logging;
 using RalleNix.Miscellaneous;
 using System.Collections.Generic;
-using RalleNix.Forms.SubForms;
 using RalleNix.Forms;
 using RalleNix.Interfaces;
 

@@ -1,7 +1,5 @@
 using System;
 using System.Windows.Forms;
-using Spark.Localization;
-using RalleNix.Utilities;
 
 namespace RalleNix.Data
 {

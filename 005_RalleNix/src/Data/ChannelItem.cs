@@ -335,18 +335,18 @@ namespace RalleNix.Data
                 form.Alias = this._alias;
                 form.EntryType = showForm;
                 form.ShowDialog();
-                if (form.Action == TrialForm.ActionTypes.Okay)
+                if (form.Action == TrialForm.CMDBAR_CONTINUE)
                 {
                     // Okay allows launch even from an expired form, so the form's buttons decide
                     // whether this can happen.
                     doAction = true;
                 }
-                else if(form.Action == TrialForm.ActionTypes.BuyNow 
-                    || form.Action == TrialForm.ActionTypes.DetailsBuyNow)
+                else if(form.Action == TrialForm.CMDBAR_PURCHASE 
+                    || form.Action == TrialForm.CMDBAR_RENEW)
                 {
                     doAction = Purchase();
                 }
-                else if (form.Action == TrialForm.ActionTypes.BuyPremium)
+                else if (form.Action == TrialForm.CMDBAR_OPTIONS)
                 {
                     IProvideCommonService serv = Utility.CommonService;
                     if (serv != null)

@@ -5,7 +5,6 @@ using System.IO;
 using RalleNix.Interfaces;
 using RalleNix.Miscellaneous;
 using RalleNix.Server.Supercall;
-using RalleNix.util.xml;
 
 namespace RalleNix.Data
 {

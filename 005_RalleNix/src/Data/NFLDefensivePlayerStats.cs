@@ -1,7 +1,5 @@
 using System.IO;
 
-using RalleNix.BaseClasses;
-using RalleNix.Helpers;
 using RalleNix.Miscellaneous;
 
 namespace RalleNix.Data

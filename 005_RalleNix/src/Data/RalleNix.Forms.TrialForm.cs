@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using Microsoft.Win32;
 
 using RalleNix.Controls;
-using RalleNix.Resources;
 using RalleNix.Controls.DataEntry;
 using RalleNix.Forms;
 using RalleNix.Interfaces;

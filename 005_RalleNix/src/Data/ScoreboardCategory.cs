@@ -1,6 +1,5 @@
 using System.Drawing;
 
-using RalleNix.Collections;
 using RalleNix.Interfaces;
 using RalleNix.Miscellaneous;
 

@@ -1,6 +1,5 @@
 using System.IO;
 using RalleNix.Interfaces;
-using RalleNix.Collections;
 using RalleNix.Miscellaneous;
 
 namespace RalleNix.Data

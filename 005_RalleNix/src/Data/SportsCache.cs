@@ -181,7 +181,7 @@ namespace RalleNix.Data
         /// </summary>
         public bool LoadFromCache(SportsConstants.Sport category)
         {
-            Logger.global.info("SportsCache.LoadFromCache({0})", category);
+            Logger.global.log(Level.INFO, "SportsCache.LoadFromCache({0})", category);
             string sportCat = string.Empty;
             switch (category)
             {
@@ -283,7 +283,7 @@ namespace RalleNix.Data
         }
         public bool SaveToCache(string category)
         {
-            Logger.global.info("SportsCache.SaveToCache({0})", category);
+            Logger.global.log(Level.INFO, "SportsCache.SaveToCache({0})", category);
             // The lock makes saves one at a time, because each save goes through the shared
             // curCache field.
             lock (csSave)

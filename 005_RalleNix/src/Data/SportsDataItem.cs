@@ -2,8 +2,6 @@ using System;
 using System.IO;
 using System.Text;
 
-using RalleNix.BaseClasses;
-using RalleNix.Helpers;
 using RalleNix.Miscellaneous;
 
 namespace RalleNix.Data

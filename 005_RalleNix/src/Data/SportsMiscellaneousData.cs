@@ -1,6 +1,3 @@
-using RalleNix.Miscellaneous.XmlHelper;
-using RalleNix.Miscellaneous.XmlHelper.Parsers;
-using RalleNix.Miscellaneous.XmlHelper.Helpers;
 using RalleNix.Data;
 
 namespace RalleNix.Data

@@ -1,7 +1,6 @@
 using System;
 using System.Text;
 using System.IO;
-using localization = LocalizedStrings.Properties.Resources;
 using RalleNix.Miscellaneous;
 using RalleNix.Interfaces;
 using RalleNix.Server;

@@ -929,6 +929,7 @@ namespace RalleNix.Data
         private string baro_tendency_abbr = "";
         private string dew_point = "";
         private string visibility = ""; 
+        private bool uses_metric = false;
         /// <summary>
         /// -1 is the default image index until one is assigned or restored.
         /// </summary>

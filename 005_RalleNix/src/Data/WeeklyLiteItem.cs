@@ -1,9 +1,7 @@
 using System.IO;
 
 using RalleNix.Server;
-using RalleNix.GO;
 using RalleNix.Data;
-using RalleNix.Collections;
 using RalleNix.Interfaces;
 
 namespace RalleNix.Data

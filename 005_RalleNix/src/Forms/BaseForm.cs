@@ -18,7 +18,7 @@ namespace RalleNix.Forms
     /// </summary>
     public class BaseForm : Form
     {
-        public enum CommonViewType { Default, DraroDor, Extras };
+        public enum CommonViewType { Default, DraroDor, Extras, None = Default, ViewOne = DraroDor, MAIN = DraroDor, BROWSER = Extras };
         public virtual CommonViewType ReturnType { get { return CommonViewType.DraroDor; } }
         protected ISupportTabbing activeControl;
         /// <summary>

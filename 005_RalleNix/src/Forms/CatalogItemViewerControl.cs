@@ -3,7 +3,6 @@ using System.Drawing;
 using System.ComponentModel;
 using System.Windows.Forms;
 
-using RalleNix.Client;
 using RalleNix.Miscellaneous;
 using RalleNix.Interfaces;
 using RalleNix.Data;

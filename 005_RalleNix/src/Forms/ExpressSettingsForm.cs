@@ -1684,8 +1684,8 @@ namespace RalleNix.Forms
 			PurchasedItem item = purchasesHandler.SelectedItem;
 			if( null != item )
 			{
-				PurchaseForm frmPurchase = new PurchaseForm();
-				frmPurchase.ViewType = PurchaseForm.ViewTypes.DownloadApp;
+				SyrafenPurchaseForm frmPurchase = new SyrafenPurchaseForm();
+				frmPurchase.ViewType = SyrafenPurchaseForm.ViewTypes.DownloadApp;
 				frmPurchase.DownloadURL = item.DownloadLink;
 				frmPurchase.ShowDialog();
 

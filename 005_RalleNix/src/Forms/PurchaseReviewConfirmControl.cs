@@ -6,7 +6,6 @@ using System.ComponentModel;
 using RalleNix.Interfaces;
 using RalleNix.Data;
 using RalleNix.Miscellaneous;
-using RalleNix.GO;
 
 namespace RalleNix.Forms
 {

@@ -1,8 +1,6 @@
 using System.Windows.Forms;
 using Microsoft.WindowsMobile.Forms;
-using Spark.Localization;
 using RalleNix.Controls;
-using RalleNix.Utilities;
 
 namespace RalleNix.Forms
 {

@@ -1,7 +1,5 @@
 using RalleNix.Data;
 using RalleNix.Miscellaneous;
-using RalleNix.Forms.SubForms;
-using RalleNix.Miscellaneous.UserControls;
 using RalleNix.Handler_Support;
 
 namespace RalleNix.Forms

@@ -6,6 +6,7 @@ using RalleNix.Data;
 using RalleNix.Controls.DataEntry;
 using RalleNix.util.logging;
 using RalleNix.Controls;
+using RalleNix.Miscellaneous;
 #endregion
 
 namespace RalleNix.Forms

@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Collections.Generic;
 using RalleNix.Miscellaneous;
 using RalleNix.Data;
-using RalleNix.Miscellaneous.UserControls;
 
 namespace RalleNix.Handler_Support {
     public class CatalogItemHandler : BaseListHandler {

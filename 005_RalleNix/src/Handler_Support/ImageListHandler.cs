@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Microsoft.WindowsCE.Forms;
 using System.Drawing;
 using RalleNix.Miscellaneous;
-using RalleNix.SQLDB;
 using RalleNix.Data;
 
 

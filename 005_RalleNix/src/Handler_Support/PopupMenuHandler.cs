@@ -7,6 +7,8 @@ namespace RalleNix.Handler_Support
 {
     #region Event Definitions
 
+    public delegate void MenuItemClicked(object sender, MenuEventArgs e);
+
     public class MenuEventArgs
     {
         public string ItemName = string.Empty;

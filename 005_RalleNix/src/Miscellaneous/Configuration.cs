@@ -2,8 +2,6 @@ using System;
 using System.Text;
 using System.Windows.Forms;
 using System.Runtime.InteropServices;
-using localization = LocalizedStrings.Properties.Resources;
-using RalleNix.Properties;
 using RalleNix.util.logging;
 
 namespace RalleNix.Miscellaneous

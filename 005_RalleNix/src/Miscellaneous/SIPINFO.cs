@@ -6,6 +6,7 @@ namespace RalleNix.Miscellaneous
 	/// Managed layout of the input panel info structure; the field order must not change, since it
 	/// is marshaled by position.
 	/// </summary>
+	[StructLayout(LayoutKind.Sequential)]
 	public class SIPINFO
 	{
 		int     cbSize;

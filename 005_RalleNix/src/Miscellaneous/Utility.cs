@@ -22,6 +22,7 @@ using Microsoft.WindowsMobile.PocketOutlook;
 using Microsoft.WindowsMobile.Telephony;
 using Microsoft.Win32;
 using Microsoft.WindowsCE.Forms;
+using Message = Microsoft.WindowsCE.Forms.Message;
 
 namespace RalleNix.Miscellaneous
 {
@@ -83,6 +84,7 @@ namespace RalleNix.Miscellaneous
 			);
 
 		public const int SM_CXVSCROLL = 2;
+		public enum SystemMetrics { SM_CXVSCROLL = 2 }
 		[DllImport("coredll.dll")]
 		public extern static int GetSystemMetrics(int nIndex);
 

@@ -5,7 +5,6 @@ using System.Drawing;
 using RalleNix.Miscellaneous;
 using Microsoft.WindowsMobile.Forms;
 using System.Windows.Forms;
-using DriveByData;
 using RalleNix.Data;
 using RalleNix.util.logging;
 

@@ -1,7 +1,6 @@
 #region References
 using System;
 using System.Text;
-using RalleNix.Web;
 using System.Windows.Forms;
 using System.Drawing;
 using System.Drawing.Imaging;

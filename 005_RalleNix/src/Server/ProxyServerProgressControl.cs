@@ -1,11 +1,17 @@
 using System;
 using System.Collections.Generic;
 
-using RalleNix.util.jftp;
 using RalleNix.Miscellaneous;
 
 namespace RalleNix.Server
 {
+    public delegate void ProxyRequestCompleted(object sender);
+    public delegate void ProxyRequestCancelled(object sender);
+    public delegate void ProxyRequestProgress(object sender, int progress);
+    public delegate void DelegateThreadFinished();
+    public delegate void DelegateSetTotalSize(int totalSize);
+    public delegate void DelegateSetSizeDownloaded(int sizeDownloaded);
+
     /// <summary>
     /// Progress strip shown while a proxy request runs on a worker thread; the constructor replaces
     /// the parent form's menu with a single Cancel item and, for Process requests, starts the

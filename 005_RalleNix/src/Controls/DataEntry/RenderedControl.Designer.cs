@@ -6,6 +6,10 @@ using RalleNix.util.logging;
 
 namespace RalleNix.Controls.DataEntry
 {
+    public delegate void CustomFormActivateItem(object sender, CustomFormEventArgs e);
+    public delegate void CustomFormDeactivateItem(object sender, CustomFormEventArgs e);
+    public delegate void CustomFormButtonClicked(object sender, CustomFormEventArgs e);
+
     public partial class RenderedControl : UserControl, Interfaces.ISupportTabbing
     {
         /// <summary> 

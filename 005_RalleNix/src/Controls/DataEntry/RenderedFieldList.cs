@@ -558,7 +558,7 @@ namespace RalleNix.Controls.DataEntry
 				// A fresh control and handler are built on every open, so this handler
 				// subscription is dropped when CloseHistory disposes the list.
 				this.rlHistory.ListItemSelected 
-					+= new RalleNix.Controls.DataEntry.ListItemSelected(
+					+= new RalleNix.Controls.ListItemSelected(
 					this.rlHistory_ListItemSelected );
 
 				// This is set before the prepare event so that subscribers can still override it.
@@ -658,7 +658,7 @@ namespace RalleNix.Controls.DataEntry
 			= new System.Collections.Generic.List<string>();
 		private System.Collections.Generic.List<object> OtherItems
 			= new System.Collections.Generic.List<object>();
-		private RalleNix.Controls.DataEntry.RenderedListControl rlHistory;
+		private RalleNix.Controls.RenderedListControl rlHistory;
 
 		#endregion
 	}	//End RenderedFieldList class

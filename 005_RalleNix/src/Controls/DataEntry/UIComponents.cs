@@ -22,4 +22,11 @@ namespace RalleNix.Controls.DataEntry
     /// </summary>
     public delegate void RenderedListItemSelected(object sender, RenderedListEventArgs e);
     #endregion
+
+    #region RenderedListPrepareForm
+    /// <summary>
+    /// Raised before a field's dropdown list is shown, so the form can prepare it.
+    /// </summary>
+    public delegate void RenderedListPrepareForm(object sender, RenderedListPrepareFormEventArgs e);
+    #endregion
 }

@@ -6,7 +6,6 @@ using System.IO;
 using RalleNix.Data;
 using RalleNix.Miscellaneous;
 using RalleNix.util.logging;
-using RalleNix.Cache;
 using RalleNix.Interfaces;
 
 namespace RalleNix.Server.Supercall
