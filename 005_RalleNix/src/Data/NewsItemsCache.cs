@@ -134,6 +134,19 @@ namespace RalleNix.Data
 			return 0;
 		}
 
+		/// <summary>
+		/// Like TotalItems, from the cached count.
+		/// </summary>
+		public int UnreadItems(string ID)
+		{
+			for (int i = 0; i < Categories.Count; i++)
+			{
+				if (Categories[i].CategoryID.Equals(ID))
+					return Categories[i].UnreadItems;
+			}
+			return 0;
+		}
+
 		public void MarkAllRead(string ID)
 		{
 			NewsItemsCategory category = GetCategory(ID, false);

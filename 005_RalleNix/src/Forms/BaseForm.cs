@@ -71,6 +71,8 @@ namespace RalleNix.Forms
         public BaseForm()
         {
             forms.Add(this);
+            // Every screen is placed where its Location says (0, 0), as the device does.
+            this.StartPosition = FormStartPosition.Manual;
             this.HelpRequested += new HelpEventHandler(BaseForm_HelpRequested);            
             this.Closed += new EventHandler(BaseForm_Closed);
         }

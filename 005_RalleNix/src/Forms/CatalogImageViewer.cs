@@ -26,6 +26,12 @@ namespace RalleNix.Forms
 	
 		public CatalogItem Item;
 		public Image Image;
+		/// <summary>
+		/// Without an Item, as in ImageViewerForm, the caption is drawn above the picture in the
+		/// name line's place; the credit is drawn under the picture.
+		/// </summary>
+		public string Caption = String.Empty;
+		public string Credit = String.Empty;
 
 		public CatalogImageViewer()
 		{
@@ -48,7 +54,7 @@ namespace RalleNix.Forms
 
 		protected override void OnPaint(System.Windows.Forms.PaintEventArgs e)
 		{
-			if (this.Item == null)
+			if (this.Item == null && this.Image == null)
 				return;
 
 			memGraphics.CreateDoubleBuffer(e.Graphics, ClientRectangle.Width, ClientRectangle.Height);
@@ -64,25 +70,31 @@ namespace RalleNix.Forms
 			rc.Y = this.AutoScrollPosition.Y;
 
 			string sPrice = String.Empty;
-			if (Item.IsFree)
+			if (Item == null)
+				sPrice = String.Empty;
+			else if (Item.IsFree)
 				sPrice = "FREE!";
 			else
 				sPrice = Utility.FormatCurrency(Utility.ParseDouble(Item.Price), 0);
 
-			string s = Item.Name + " (" + sPrice + ")";
+			string s = (Item == null) ? Caption : Item.Name + " (" + sPrice + ")";
 			// Sample text with ascenders and descenders gives one full line height for the bold
 			// font.
 			rc.Height = g.MeasureString("aAgGzZ", Constants.FontBold).ToSize().Height;
 			// WrapString returns the Y where the next line would start, so rc.Y becomes the bottom
-			// of the wrapped text.
-			rc.Y = Utility.WrapString(g, s, rc, Constants.FontBold);
+			// of the wrapped text. An empty caption takes no room.
+			if (s.Length > 0)
+				rc.Y = Utility.WrapString(g, s, rc, Constants.FontBold) + rc.Height;
 			
-			int iTop = rc.Y + rc.Height;
-			// Centering uses Image.Height, not Width, so it only centers exactly when the image is
-			// square.
-			int left = ClientRectangle.Width / 2 - Image.Height / 2;
+			int iTop = rc.Y;
+			int left = ClientRectangle.Width / 2 - Image.Width / 2;
 
 			g.DrawImage(Image, left, iTop);
+
+			// The scroll range ends under the picture, or under the credit.
+			rc.Y = iTop + Image.Height;
+			if (Credit.Length > 0)
+				rc.Y = Utility.WrapString(g, Credit, rc, Constants.FontNormal);
 
 			// Adding back the scroll offset turns the on-screen bottom into the total content
 			// height, e.g. bottom 150 at scroll -200 gives 350.
