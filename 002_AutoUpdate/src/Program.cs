@@ -1,12 +1,14 @@
 using System.Diagnostics;
 using System.Threading;
 using System;
+using System.Collections.Generic;
 using System.Windows.Forms;
 using RalleNix.util.logging;
 using RalleNix.Data;
 using RalleNix.Miscellaneous;
 using RalleNix.Server.Supercall;
 using RalleNix.util;
+using Microsoft.Win32;
 
 using Microsoft.WindowsMobile.Status;
 
@@ -87,7 +89,11 @@ namespace AutoUpdate
             // another run is still set.
             Utility.CalcNextAutoUpdateTime(true);
 
-            UpdateDraroDorChannles();
+            // Cancel on ExpressRunningForm leaves the update to that next run.
+            if (CloseRunningPrograms())
+            {
+                UpdateDraroDorChannles();
+            }
             
             if (TimeOut != null)
             {
@@ -119,6 +125,48 @@ namespace AutoUpdate
                 currentProcess.Kill();
             }
 
+        }
+
+        /// <summary>
+        /// The suite's programs list their open channel forms under CommonService.REG_RUNNING. With
+        /// one listed, ExpressRunningForm counts down first. Continue or the timeout posts WM_CLOSE
+        /// (0x10, as Utility.CloseSplashForm does) to each listed form every half second, for at
+        /// most 15 s, until its program has left the list: a form takes WM_CLOSE as Back until it
+        /// is at its first view. False when the user cancels.
+        /// </summary>
+        private static bool CloseRunningPrograms()
+        {
+            for (int i = 0; i < 30; i++)
+            {
+                List<string> windows = new List<string>();
+                RegistryKey key = Registry.LocalMachine.OpenSubKey(CommonService.REG_RUNNING);
+                if (key != null)
+                {
+                    foreach (string channel in key.GetValueNames())
+                    {
+                        windows.Add((string)key.GetValue(channel));
+                    }
+                    key.Close();
+                }
+                if (windows.Count == 0)
+                {
+                    break;
+                }
+                if (i == 0 && new ExpressRunningForm().ShowDialog() != DialogResult.OK)
+                {
+                    logger.info("Auto-Update cancelled: a program of the suite is running");
+                    return false;
+                }
+                foreach (string window in windows)
+                {
+                    logger.log(Level.INFO, "Closing window {0}", window);
+                    Microsoft.WindowsCE.Forms.Message message = Microsoft.WindowsCE.Forms.Message.Create(
+                        (IntPtr)Utility.ParseInteger(window), 0x10, IntPtr.Zero, IntPtr.Zero);
+                    Microsoft.WindowsCE.Forms.MessageWindow.PostMessage(ref message);
+                }
+                Thread.Sleep(500);
+            }
+            return true;
         }
 
         #region Update all content

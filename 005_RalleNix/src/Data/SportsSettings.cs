@@ -445,6 +445,9 @@ namespace RalleNix.Data
 
             if (Instance.Racing)
             {
+                // Loaded first as for the leagues below: SaveToCache writes only a loaded category.
+                SportsCache.Instance.LoadFromCache("AUTO");
+
                 ps.Items.Add(new SupercallSportsUClickNews());
 
                 ps.Items.Add(new SuperCallSportsNASCARDriverRankings("200"));

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
+using Microsoft.Win32;
 
 using RalleNix.Data;
 using RalleNix.Forms;
@@ -16,18 +17,36 @@ namespace RalleNix.Miscellaneous
     public class CommonService : IProvideCommonService
     {
         /// <summary>
-        /// The channel form is up, so a splash the start left open goes now.
+        /// Key listing the open channel forms, one value per channel holding the form's window
+        /// handle as decimal text (as the splash handle is given): AutoUpdate reads it to find
+        /// and close a running program of the suite.
+        /// </summary>
+        public const string REG_RUNNING = Utility.REG_WIRELESSEXPRESS + @"\Running";
+
+        /// <summary>
+        /// The channel form is up, so a splash the start left open goes now, and the form is
+        /// listed as running.
         /// </summary>
         public void ChannelFormReady(string channel, Form form)
         {
             Utility.CloseSplashForm();
+            RegistryKey key = Registry.LocalMachine.CreateSubKey(REG_RUNNING);
+            key.SetValue(channel, form.Handle.ToString());
+            key.Close();
         }
 
         /// <summary>
-        /// Nothing is held per form, so there is nothing to release.
+        /// The form leaves the list of running forms.
         /// </summary>
         public void ChannelFormClosing(Form form)
         {
+            RegistryKey key = Registry.LocalMachine.CreateSubKey(REG_RUNNING);
+            foreach (string channel in key.GetValueNames())
+            {
+                if (form.Handle.ToString().Equals(key.GetValue(channel)))
+                    key.DeleteValue(channel);
+            }
+            key.Close();
         }
 
         /// <summary>

@@ -359,6 +359,10 @@ namespace RalleNix.Server.Supercall
 
 		private bool ProcessCCV( Stream dataStream, ProxyServerBase psBase )
 		{
+			// Set here too: the daily call asks for CCV alone, without the TRAV section that
+			// sets it otherwise.
+			psBase.delimiter = "!@~";
+
 			string szCommand = psBase.ParseToken( dataStream );
 			if( szCommand.IndexOf( "start" ) == -1)
 			{
