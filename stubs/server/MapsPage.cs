@@ -1,7 +1,9 @@
 // Local stand-in for the content server: express30_maps.php (c=map_gm, '~' after every token).
 // Addresses come from the place table of geo.txt, routes are the quickest path over its roads
 // (legs, turns, distances and times computed from the coordinates), and every answer ends with a
-// map picture of the requested size (ims) drawn with System.Drawing.
+// map picture of the requested size (ims) drawn with System.Drawing. Positions go x first: X is
+// the longitude, Y the latitude (the client pans north by raising Y). Leg and total lengths are
+// plain miles or km and times plain minutes, as the client sums and formats them.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -17,6 +19,11 @@ namespace ContentServer
         readonly List<string[]> places, roads;
         readonly Dictionary<string, string> p2 = new Dictionary<string, string>();
         readonly Size size;
+        /// <summary>
+        /// Set when nothing can be mapped or routed: the reply is then only this error, which the
+        /// client shows and stays on its entry (a reply without data would show its last result).
+        /// </summary>
+        string error;
 
         public MapsPage(Server server, Req request)
         {
@@ -46,39 +53,44 @@ namespace ContentServer
             switch (req.Get("p1"))
             {
                 case "latlong":
-                    double lat = Db.Num(P("X")), lon = Db.Num(P("Y"));
-                    o.T("data", "map", lat, lon, zoom, Radius(zoom));
-                    Map(lat, lon, zoom, new double[] { Db.Num(P("x1")), Db.Num(P("y1")) }, null);
+                    double lat = Db.Num(P("Y")), lon = Db.Num(P("X"));
+                    o.T("data", "map", lon, lat, zoom, Radius(zoom));
+                    Map(lat, lon, zoom, new double[] { Db.Num(P("y1")), Db.Num(P("x1")) }, null);
                     break;
                 case "route": Route(); break;
                 default:
-                    List<string[]> hits = Find(P("freeform"));
-                    if (hits.Count == 0) o.T("mapmessage", "No address matches \"" + P("freeform") + "\".", "end");
-                    else if (hits.Count > 1) Multiples("addr", "More than one address matches \"" + P("freeform") + "\".", hits);
+                    List<string[]> hits = Find(P("freeform"), req.Get("map_country"));
+                    if (hits.Count == 0) error = "No address matches \"" + P("freeform") + "\".";
+                    else if (hits.Count > 1) Multiples("addr", "addr1", hits);
                     else
                     {
                         string[] h = hits[0];
-                        o.T("data", "addr", h[1], h[2], h[3], h[4], Lat(h), Lon(h), zoom, Radius(zoom));
+                        o.T("data", "addr", h[1], h[2], h[3], h[4], Lon(h), Lat(h), zoom, Radius(zoom));
                         Map(Lat(h), Lon(h), zoom, new double[] { Lat(h), Lon(h) }, null);
                     }
                     break;
             }
-            return o.ToArray();
+            return error == null ? o.ToArray() : new Reply("~").T("error: " + error).ToArray();
         }
 
-        /// <summary>Places whose street, city, state and ZIP hold every word of the free-form text.</summary>
-        List<string[]> Find(string text)
+        /// <summary>
+        /// Places in the country (US when none is sent) whose street, city, state and ZIP hold every
+        /// word of the free-form text.
+        /// </summary>
+        List<string[]> Find(string text, string country)
         {
+            if (country.Length == 0) country = "US";
             string[] words = text.ToLower().Split(new char[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries);
             return places.FindAll(delegate (string[] p)
             {
                 string all = (" " + p[1] + " " + p[2] + " " + p[3] + " " + p[4] + " ").ToLower().Replace(",", " ");
-                if (words.Length == 0) return false;
+                if (words.Length == 0 || Db.At(p, 7) != country) return false;
                 foreach (string w in words) if (all.IndexOf(" " + w + " ") < 0) return false;
                 return true;
             });
         }
 
+        /// <summary>reason names the entry the choices are for: addr1 (location), frLine1 or toLine1.</summary>
         void Multiples(string kind, string reason, List<string[]> hits)
         {
             o.T("data", kind, "multiples-" + hits.Count, reason);
@@ -91,21 +103,21 @@ namespace ContentServer
         /// </summary>
         void Route()
         {
-            List<string[]> from = Find(P("fr_freeform")), to = Find(P("to_freeform"));
+            List<string[]> from = Find(P("fr_freeform"), req.Get("fr_map_country")), to = Find(P("to_freeform"), req.Get("to_map_country"));
             if (from.Count != 1 || to.Count != 1)
             {
                 bool start = from.Count != 1;
                 List<string[]> hits = start ? from : to;
                 string which = start ? "starting" : "destination";
-                if (hits.Count == 0) o.T("mapmessage", "No " + which + " address matches \"" + P(start ? "fr_freeform" : "to_freeform") + "\".", "end");
-                else Multiples("route", "More than one " + which + " address matches.", hits);
+                if (hits.Count == 0) error = "No " + which + " address matches \"" + P(start ? "fr_freeform" : "to_freeform") + "\".";
+                else Multiples("route", start ? "frLine1" : "toLine1", hits);
                 return;
             }
             string[] a = from[0], b = to[0];
             List<string[]> path = Path(a[0], b[0]);
             if (path == null)
             {
-                o.T("mapmessage", "No route connects these addresses.", "end");
+                error = "No route connects these addresses.";
                 return;
             }
             bool metric = req.Get("p3") == "metric";
@@ -128,7 +140,7 @@ namespace ContentServer
                 heading = h;
             }
             legs.Add(new object[] { 0.0, 0.0, "Arrive at " + b[1] + ", " + b[2] });
-            o.T("data", "route", a[1], a[2], a[3], a[4], Lat(a), Lon(a), b[1], b[2], b[3], b[4], Lat(b), Lon(b),
+            o.T("data", "route", a[1], a[2], a[3], a[4], Lon(a), Lat(a), b[1], b[2], b[3], b[4], Lon(b), Lat(b),
                 Length(miles, metric), Duration(minutes), "", "RouteSegments-" + legs.Count);
             foreach (object[] l in legs) o.T(Duration((double)l[0]), Length((double)l[1], metric), l[2]);
             double lat0 = Math.Min(Lat(a), Lat(b)), lat1 = Math.Max(Lat(a), Lat(b)), lon0 = Math.Min(Lon(a), Lon(b)), lon1 = Math.Max(Lon(a), Lon(b));
@@ -196,13 +208,12 @@ namespace ContentServer
 
         static string Length(double miles, bool metric)
         {
-            return metric ? Db.Inv("{0:0.0} km", miles * 1.609344) : Db.Inv("{0:0.0} mi", miles);
+            return metric ? Db.Inv("{0:0.0}", miles * 1.609344) : Db.Inv("{0:0.0}", miles);
         }
 
         static string Duration(double minutes)
         {
-            int m = (int)Math.Ceiling(minutes);
-            return m >= 60 ? Db.Inv("{0} hr {1} min", m / 60, m % 60) : Db.Inv("{0} min", m);
+            return Db.Inv("{0}", (int)Math.Ceiling(minutes));
         }
 
         /// <summary>

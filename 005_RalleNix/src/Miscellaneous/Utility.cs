@@ -1472,7 +1472,7 @@ namespace RalleNix.Miscellaneous
             return accounts;
         }
         /// <summary>
-        /// The attachment is saved in the root folder under a name with the current tick count, so
+        /// The attachment is saved in the temp folder under a name with the current tick count, so
         /// repeated sends do not overwrite one another. If the attachment step fails, the message
         /// is rebuilt without it and still sent.
         /// </summary>
@@ -1490,7 +1490,7 @@ namespace RalleNix.Miscellaneous
 				{
             		DateTime currentDate = DateTime.Now;
 	        		//Use the timestamp since new instances could mean that the file already exists
-		        	string attachment = String.Format(@"\{0}_{1}.bmp", "Express", currentDate.Ticks);
+		        	string attachment = Path.Combine(Path.GetTempPath(), String.Format("{0}_{1}.bmp", "Express", currentDate.Ticks));
 		            Bitmap bmp = new Bitmap(image);
 	    	        bmp.Save(attachment, System.Drawing.Imaging.ImageFormat.Bmp);
 					message.Attachments.Add(new Microsoft.WindowsMobile.PocketOutlook.Attachment(attachment));
@@ -1628,7 +1628,7 @@ namespace RalleNix.Miscellaneous
 				foreach (String word in words)
 				{
 					String newStr = word + " ";
-					int width = g.MeasureString(newStr, font).ToSize().Width;
+					int width = g.MeasureString(newStr, font, PointF.Empty, new StringFormat(StringFormatFlags.MeasureTrailingSpaces)).ToSize().Width;
 					// A word that does not fit moves to the next row. A word wider than the whole
 					// area is still drawn there and overflows.
 					if (width + nextX > rightEdge)

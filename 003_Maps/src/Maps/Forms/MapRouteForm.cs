@@ -88,6 +88,7 @@ namespace Maps.Forms
 		private MenuItem menuItem5;
 		private MenuItem menuItemMapOrigin;
 		private MenuItem menuItemMapDest;
+		private MenuItem menuItemShare;
 		private MenuItem menuItemPurchase;
 		private MainMenu mainMenuMultiples;
 		private MenuItem menuItemOK;
@@ -201,6 +202,7 @@ namespace Maps.Forms
 			this.menuItem5 = new System.Windows.Forms.MenuItem();
 			this.menuItemMapOrigin = new System.Windows.Forms.MenuItem();
 			this.menuItemMapDest = new System.Windows.Forms.MenuItem();
+			this.menuItemShare = new System.Windows.Forms.MenuItem();
 			this.mainMenuMultiples = new System.Windows.Forms.MainMenu();
 			this.menuItemOK = new System.Windows.Forms.MenuItem();
 			this.menuItemCancel = new System.Windows.Forms.MenuItem();
@@ -418,6 +420,7 @@ namespace Maps.Forms
 			// 
 			this.menuItem5.MenuItems.Add(this.menuItemMapOrigin);
 			this.menuItem5.MenuItems.Add(this.menuItemMapDest);
+			this.menuItem5.MenuItems.Add(this.menuItemShare);
 			this.menuItem5.Text = "";
 			// 
 			// menuItemMapOrigin
@@ -429,6 +432,11 @@ namespace Maps.Forms
 			// 
 			this.menuItemMapDest.Text = "";
 			this.menuItemMapDest.Click += new System.EventHandler(this.menuItemMapDest_Click);
+			// 
+			// menuItemShare
+			// 
+			this.menuItemShare.Text = "";
+			this.menuItemShare.Click += new System.EventHandler(this.menuShare_Click);
 			// 
 			// mainMenuMultiples
 			// 
@@ -805,6 +813,7 @@ namespace Maps.Forms
 			menuItem5.Text = SharedStrings.Menu;
 			menuItemMapOrigin.Text = Strings.MapOrigin;
 			menuItemMapDest.Text = Strings.MapDestination;
+			menuItemShare.Text = SharedStrings.Share;
 		}
 
 		#endregion
@@ -2922,13 +2931,16 @@ namespace Maps.Forms
 
 		#region private void menuShare_Click(object sender, System.EventArgs e)
 
+		/// <summary>
+		/// Shares the directions on view: the route result is the content (ISupportShareContent).
+		/// </summary>
 		private void menuShare_Click(object sender, System.EventArgs e)
 		{
 			IProvideCommonService iService = Utility.CommonService;
 
 			if (iService != null)
 			{
-				Object shareObj = null;
+				Object shareObj = ps.RouteResult;
 
 				iService.ShareContent(this, ShareContext.Maps, shareObj);
 			}
