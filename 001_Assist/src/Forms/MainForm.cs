@@ -157,6 +157,21 @@ namespace Assist.Forms
             UpdateAdBanner(true);
         }
 
+        void Instance_CallNowRefreshed(object sender)
+        {
+            logger.info("Assist.Instance_CallNowRefreshed");
+            Invoke(new Task(Instance_CallNowRefreshed));
+        }
+
+        /// <summary>
+        /// A scheduled update refilled the cache, so the list takes the new entries and is redrawn.
+        /// </summary>
+        void Instance_CallNowRefreshed()
+        {
+            listHandler.Reload();
+            rlCallNow.Invalidate();
+        }
+
         void BaseStrings_LocaleChanged()
         {
             logger.info("Assist.BaseStrings_LocaleChanged");
@@ -193,6 +208,7 @@ namespace Assist.Forms
             ChannelManagement.TrackAction("ASSIST", "OPEN_CHANNEL");
 
             AdvertisingCache.Instance.AdsRefreshed += new AdsRefreshed(Instance_AdsRefreshed);
+            CallNowCache.Instance.CallNowRefreshed += new CallNowRefreshed(Instance_CallNowRefreshed);
             BaseStrings.LocaleChanged += new LocaleChanged(BaseStrings_LocaleChanged);
 
             // Restore to default cursor
@@ -254,6 +270,7 @@ namespace Assist.Forms
                 // A new delegate removes the earlier one because delegates compare equal when
                 // their target and method match.
                 AdvertisingCache.Instance.AdsRefreshed -= new AdsRefreshed(Instance_AdsRefreshed);
+                CallNowCache.Instance.CallNowRefreshed -= new CallNowRefreshed(Instance_CallNowRefreshed);
                 BaseStrings.LocaleChanged -= new LocaleChanged(BaseStrings_LocaleChanged);
 
                 // Save Cached Data

@@ -9,6 +9,8 @@ namespace Assist.Handler_Support
     {
         public CallNowListHandler()
         {
+            // MainForm calls RefreshAd when the ad cache is refreshed.
+            SupportsAds = true;
             GetNextAd();
             Reload();
         }

@@ -109,7 +109,7 @@ namespace RalleNix.Data {
         #region trivial serialization
         
         /// <summary>
-        /// The order must match Deserialize. ID is not written, so it is empty after a reload.
+        /// The order must match Deserialize.
         /// </summary>
         public bool Serialize (BinaryWriter writer) {
             writer.Write (Title);
@@ -121,6 +121,7 @@ namespace RalleNix.Data {
             writer.Write ((int) UrlType);
             writer.Write (UrlLabel);
             writer.Write (Url);
+            writer.Write (ID);
 
             return true;
         }
@@ -139,6 +140,7 @@ namespace RalleNix.Data {
                 UrlType = (AlertUrlType) reader.ReadInt32();
                 UrlLabel = reader.ReadString();
                 Url = reader.ReadString();
+                ID = reader.ReadString();
             }
             return true;
         }

@@ -8,6 +8,8 @@ using System.Collections.Generic;
 
 namespace RalleNix.Data
 {
+	public delegate void CallNowRefreshed(object sender);
+
 	/// <summary>
 	/// Process-wide list of call-now items, persisted to the "callnow" cache file and refreshed
 	/// from the server once a day.
@@ -26,6 +28,11 @@ namespace RalleNix.Data
 		private DateTime dtNextRun = DateTime.MinValue;
 
 		protected CallNowCache() {}
+
+		/// <summary>
+		/// Raised on the updating thread after a scheduled update has refilled Items.
+		/// </summary>
+		public event CallNowRefreshed CallNowRefreshed;
 
 		public static CallNowCache Instance 
 		{
@@ -146,6 +153,8 @@ namespace RalleNix.Data
 				if (pServer.ProcessResponse())
 				{
 					SaveToCache();
+					if (CallNowRefreshed != null)
+						CallNowRefreshed(this);
 				}
 
 				TimeSpan span = dtNextRun - DateTime.Now;
