@@ -56,8 +56,11 @@ namespace ContentServer
                     break;
                 case "TRI_activate": Error("A trial of " + P(1) + " cannot be activated on this server."); break;
                 case "PUR_account": Account(); break;
-                case "PUR_status": o.KV("s", "success").KV("n", 0); break;
-                case "PUR_cancel": Error("There is no subscription " + P(1) + " to cancel."); break;
+                case "PUR_status": Purchases(); break;
+                case "PUR_cancel":
+                    if (srv.CancelSubscription(P(1).Replace("SUB-", ""))) Purchases();
+                    else Error("There is no subscription " + P(1) + " to cancel.");
+                    break;
                 case "PUR_purchase":
                 case "PUR_purchase_carrierbill":
                 case "PUR_validate":
@@ -127,6 +130,28 @@ namespace ContentServer
                 string[] st = srv.ChannelStatus(r[0]);
                 o.T("NodeStart").KV("productAlias", r[0]).KV("currentStatus", st[0]).KV("expDate", st[1])
                     .KV("name", r[1]).KV("trialDays", r[2]).KV("price", r[4]);
+            }
+        }
+
+        /// <summary>
+        /// The channels and catalog products whose licence is a purchase, eight pairs each
+        /// (SupercallPurchaseStatus reads eight): subscription "SUB-key", product, name, price,
+        /// expiry, autobill (N once cancelled), and for a product its download link.
+        /// </summary>
+        void Purchases()
+        {
+            List<string[]> rows = new List<string[]>();
+            foreach (string[] r in Db.Rows(srv.DataDir, "channels.txt"))
+                rows.Add(new string[] { r[0], r[3], r[1], r[4], "" });
+            foreach (string[] p in Db.Kind(srv.DataDir, "catalog.txt", "product"))
+                rows.Add(new string[] { p[0], p[0], p[1], p[4], "http://127.0.0.1:" + srv.Port + "/download/" + p[0] + ".cab" });
+            rows = rows.FindAll(delegate (string[] r) { return srv.ChannelStatus(r[0])[0] == "Purchase"; });
+            o.KV("s", "success").KV("n", rows.Count);
+            foreach (string[] r in rows)
+            {
+                string[] st = srv.ChannelStatus(r[0]);
+                o.T("NodeStart").KV("subid", "SUB-" + r[0]).KV("id", r[1]).KV("name", r[2]).KV("price", r[3])
+                    .KV("expdate", st[1]).KV("autobill", st.Length > 2 ? st[2] : "Y").KV("dlink", r[4]).KV("dsize", "");
             }
         }
 

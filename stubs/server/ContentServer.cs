@@ -77,7 +77,8 @@ namespace ContentServer
 
         /// <summary>
         /// Sets what PRMS_status reports for a channel: status "Trial" or "Purchase" with its expiry,
-        /// or null to report neither again. Not reachable over HTTP.
+        /// or null to report neither again. A catalog product's ID with "Purchase" makes it bought
+        /// (PUR_status lists it with its download link). Not reachable over HTTP.
         /// </summary>
         public void SetChannelStatus(string alias, string status, DateTime expires)
         {
@@ -94,6 +95,18 @@ namespace ContentServer
             {
                 string[] s;
                 return licences.TryGetValue(alias, out s) ? s : new string[] { "None", "" };
+            }
+        }
+
+        /// <summary>A purchase stops renewing itself (its third entry, autobill, becomes "N").</summary>
+        internal bool CancelSubscription(string alias)
+        {
+            lock (sync)
+            {
+                string[] s;
+                if (!licences.TryGetValue(alias, out s) || s[0] != "Purchase") return false;
+                licences[alias] = new string[] { s[0], s[1], "N" };
+                return true;
             }
         }
 
@@ -160,6 +173,7 @@ namespace ContentServer
                 case "express30_maps.php": return new MapsPage(this, req).Run();
                 case "acc_conv": return new Reply("!@~").T("start", Known(req) ? "true" : "false").ToArray();
             }
+            if (req.Page.StartsWith("/download/")) return Pages.Purchased(this, page.Replace(".cab", ""));
             return new Reply("!@~").T("error: unknown page " + page).ToArray();
         }
 

@@ -167,6 +167,14 @@ namespace ContentServer
             return o.ToArray();
         }
 
+        /// <summary>GET /download/ID.cab: the file of a product whose licence is a purchase (the link the purchase status gives).</summary>
+        public static byte[] Purchased(Server srv, string id)
+        {
+            string[] p = Db.Kind(srv.DataDir, "catalog.txt", "product").Find(delegate (string[] x) { return x[0] == id; });
+            if (p == null || srv.ChannelStatus(id)[0] != "Purchase") return RefuseNode("Product " + id + " has not been bought.");
+            return Reply.Latin1.GetBytes("Purchased download " + p[0] + ": " + p[1] + "\r\n" + p[2] + "\r\n");
+        }
+
         /// <summary>c=download&amp;p1=ID: the file of a free product (price 0), else an error node.</summary>
         public static byte[] Free(Server srv, Req r)
         {

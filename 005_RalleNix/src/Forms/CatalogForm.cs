@@ -786,6 +786,8 @@ namespace RalleNix.Forms
             }
 
             SetViewType(ViewType);
+            // The tiles are filled anew from the catalog just fetched.
+            InvalidateAll();
         }
 
         /// <summary>

@@ -705,9 +705,9 @@ namespace RalleNix.Forms
 				}
 			}
 
-			// The message appears only when no next update time can be calculated and the Custom
-			// type is selected.
-			if(Utility.CalcNextAutoUpdateTime(false) == false)
+			// The next run is scheduled anew. The message appears only when no next update time
+			// can be calculated and the Custom type is selected.
+			if(Utility.CalcNextAutoUpdateTime(true) == false)
 				if(ExpressSettings.AutoUpdateType == ExpressSettings.AutoUpdateTypes.Custom )
 					MessageBox.Show( SharedStrings.NoCustomAutoUpdatesMsg );
 		}

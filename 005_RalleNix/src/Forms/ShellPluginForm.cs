@@ -203,9 +203,9 @@ namespace RalleNix.Forms
                 case ViewTypes.AutoUpdate:
                     {
                         ExpressSettings.AutoUpdateType = ExpressSettings.AutoUpdateTypes.Every4Hours;
-                        // Runs after the type change so the next update time reflects the new
-                        // setting.
-                        Utility.CalcNextAutoUpdateTime(false);
+                        // Runs after the type change so the next update is scheduled for the
+                        // new setting.
+                        Utility.CalcNextAutoUpdateTime(true);
                         this.DialogResult = DialogResult.OK;
                         break;
                     }
