@@ -62,6 +62,7 @@ namespace News.Forms
         private RenderedListControl StoryList = new RenderedListControl();
         private StoryViewerControl StoryViewer = new StoryViewerControl();
         private StoryHandler StoryViewerHandler = new StoryHandler();
+        private EmbeddedVideoControl VideoPlayer = new EmbeddedVideoControl();
         public ViewTypes ViewType = ViewTypes.NONE;
         protected bool bChannelReady = false;
 
@@ -88,12 +89,18 @@ namespace News.Forms
             StoryList.SupportPaging = true;
             StoryList.SupportRenderedListHandler = (ISupportRenderedList)StoryListHandler;
             StoryList.ListItemSelected += new ListItemSelected(StoryList_ListItemSelected);
+            StoryList.NextListPage += new NextListPage(StoryList_NextListPage);
             this.Controls.Add(StoryList);
 
             // StoryViewer
             StoryViewer.Dock = DockStyle.Fill;
             StoryViewer.SupportPaging = true;
+            StoryViewer.NextStoryPage += new NextStoryPage(StoryViewer_NextStoryPage);
             this.Controls.Add(StoryViewer);
+
+            // VideoPlayer
+            VideoPlayer.Dock = DockStyle.Fill;
+            this.Controls.Add(VideoPlayer);
 
             // CommandBar
             CommandBar.Dock = DockStyle.Bottom;
@@ -621,6 +628,34 @@ namespace News.Forms
             }
         }
 
+        private void ShowNewsVideo(NewsItem item)
+        {
+            if (item != null && item.VideoURL.Length > 0)
+            {
+                // Pushed like the other views, so Back returns to the story.
+                vType = ViewTypes.Video;
+                VideoPlayer.URL = item.VideoURL;
+                VideoPlayer.Play();
+                menuItemPauseResume.Text = "Pause";
+            }
+        }
+
+        private void ProxyControl_ProxyRequestCompleted_NewsVideo(object sender)
+        {
+            NewsProxyServer proxyServer = (NewsProxyServer)ProxyControl.ProxyServer;
+
+            HideAll();
+            this.Controls.Remove(ProxyControl);
+            ProxyControl.Dispose();
+            ProxyControl = null;
+            SetViewType(ViewType);
+
+            if (proxyServer.ProcessResponse())
+            {
+                ShowNewsVideo(proxyServer.Item);
+            }
+        }
+
         private void ProxyControl_ProxyRequestCompleted_FullStory(object sender)
         {
             NewsProxyServer proxyServer = (NewsProxyServer)ProxyControl.ProxyServer;
@@ -718,6 +753,7 @@ namespace News.Forms
             CategoryList.Visible = false;
             StoryList.Visible = false;
             StoryViewer.Visible = false;
+            VideoPlayer.Visible = false;
             CommandBar.Visible = false;
             CommandBar.Clear();
         }
@@ -748,6 +784,8 @@ namespace News.Forms
         private void SetViewType(ViewTypes viewType)
         {
             String title = Strings.ExpressNews;
+            // Any view but the video's stops the video.
+            if (viewType != ViewTypes.Video) VideoPlayer.Stop();
             HideAll();
 
             switch (viewType)
@@ -790,6 +828,12 @@ namespace News.Forms
                     ActiveControl = StoryViewer;
                     this.StoryViewer.Visible = true;
                     break;
+                case ViewTypes.Video:
+                    title = StoryViewerHandler.Story.Title;
+                    SetMainMenu(mainMenuVideo);
+                    ActiveControl = VideoPlayer;
+                    this.VideoPlayer.Visible = true;
+                    break;
             }
 
             this.Text = title;
@@ -813,6 +857,11 @@ namespace News.Forms
             {
                 list.Add(new CMDBAREntry(SharedStrings.Full, CMDBAR_FULLSTORY));
                 menuFullStory.Enabled = true;
+            }
+
+            if (StoryViewerHandler.Story.HasVideo == 'Y')
+            {
+                list.Add(new CMDBAREntry(SharedStrings.Video, CMDBAR_GETVIDEO));
             }
 
             if (StoryViewerHandler.Story.HasImage == 'Y')
@@ -1053,6 +1102,34 @@ namespace News.Forms
 
         private void menuNewsVideo_Click(object sender, System.EventArgs e)
         {
+            if (ProxyControl != null) return;
+            if (StoryViewerHandler.Story.HasVideo == 'N')
+            {
+                MessageBox.Show(SharedStrings.NoStoryVideoMsg);
+            }
+            else
+            {
+                // The video's link is asked for once; ShowNewsVideo plays it.
+                if (StoryViewerHandler.Story.VideoURL.Length == 0)
+                {
+                    NewsProxyServer proxyServer = new NewsProxyServer();
+                    proxyServer.VideoItem = StoryViewerHandler.Story;
+
+                    HideAll();
+                    ProxyControl = new ProxyServerProgressControl(this, proxyServer);
+                    if (ProxyControl != null)
+                    {
+                        ProxyControl.ProxyRequestCompleted += new ProxyRequestCompleted(ProxyControl_ProxyRequestCompleted_NewsVideo);
+                        ProxyControl.Dock = DockStyle.Bottom;
+                        this.Controls.Add(ProxyControl);
+                    }
+                    SetViewType(ViewType);
+                }
+                else
+                {
+                    ShowNewsVideo(StoryViewerHandler.Story);
+                }
+            }
         }
 
         private void menuAbout_Click(object sender, System.EventArgs e)
@@ -1138,18 +1215,35 @@ namespace News.Forms
 
         private void menuItemFullScreen_Click(object sender, EventArgs e)
         {
+            VideoPlayer.FullScreen = !VideoPlayer.FullScreen;
+            menuItemFullScreen.Checked = VideoPlayer.FullScreen;
         }
 
         private void menuItemShowControls_Click(object sender, EventArgs e)
         {
+            VideoPlayer.UIMode = VideoPlayer.ControlsVisible ? "none" : "full";
+            menuItemShowControls.Checked = VideoPlayer.ControlsVisible;
         }
 
         private void menuItemPauseResume_Click(object sender, EventArgs e)
         {
+            // Pauses a playing video; otherwise plays on from a pause or from the start after Stop.
+            if (VideoPlayer.IsPlaying)
+            {
+                VideoPlayer.Pause();
+                menuItemPauseResume.Text = "Resume";
+            }
+            else
+            {
+                VideoPlayer.Play();
+                menuItemPauseResume.Text = "Pause";
+            }
         }
 
         private void menuItemStop_Click(object sender, EventArgs e)
         {
+            VideoPlayer.Stop();
+            menuItemPauseResume.Text = "Resume";
         }
 
         /// <summary>

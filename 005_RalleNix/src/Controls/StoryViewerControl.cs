@@ -125,7 +125,7 @@ namespace RalleNix.Controls
                 TotalHeight = CalcHeightForStory();
                 // The width is saved so OnPaint can tell when the control was resized and the
                 // height needs measuring again.
-                hiddenPanelWidth = this.ClientRectangle.Width;
+                hiddenPanelWidth = this.DisplayRectangle.Width;
                 hiddenPanel.Size = new Size(1, TotalHeight);
                 this.AutoScrollPosition = new Point(0, 0);
                 XScrollPos = 0;
@@ -206,11 +206,12 @@ namespace RalleNix.Controls
             if (SupportStoryViewer != null)
             {
                 // A change in width alters how the text wraps, so the total height is measured
-                // again.
-                if (hiddenPanelWidth != this.ClientRectangle.Width)
+                // again. The width is DisplayRectangle's, which leaves out the scroll bar (Mono's
+                // ClientRectangle includes it).
+                if (hiddenPanelWidth != this.DisplayRectangle.Width)
                 {
                     TotalHeight = CalcHeightForStory();
-                    hiddenPanelWidth = this.ClientRectangle.Width;
+                    hiddenPanelWidth = this.DisplayRectangle.Width;
                     hiddenPanel.Size = new Size(1, TotalHeight);
                 }
                 string storyTitle = SupportStoryViewer.GetStoryTitle();
@@ -233,7 +234,7 @@ namespace RalleNix.Controls
                 }
 
                 SizeF sizeTitle = Utility.MeasureString(g, storyTitle, Constants.FontBold,
-                    this.ClientRectangle.Width - titleStart - 5);
+                    this.DisplayRectangle.Width - titleStart - 5);
 
                 // The title band is at least as tall as the picture, so the body text starts below
                 // both.
@@ -250,13 +251,13 @@ namespace RalleNix.Controls
                 if (this.AutoScrollPosition.Y < (int)sizeTitle.Height)
                 {
                     Rectangle recTitle = new Rectangle(XScrollPos + titleStart, this.AutoScrollPosition.Y,
-                        this.ClientRectangle.Width - titleStart - 5, (int)sizeTitle.Height);
+                        this.DisplayRectangle.Width - titleStart - 5, (int)sizeTitle.Height);
                     g.DrawString(storyTitle, Constants.FontBold, Constants.BlackBrush, recTitle);
                 }
 
                 // The body text starts under the title band and moves with the scroll offset.
                 Rectangle recText = new Rectangle(XScrollPos + 5, this.AutoScrollPosition.Y + (int)sizeTitle.Height,
-                    this.ClientRectangle.Width - 10, TotalHeight);
+                    this.DisplayRectangle.Width - 10, TotalHeight);
                 g.DrawString(SupportStoryViewer.GetStoryText(), Constants.FontNormal,
                     Constants.BlackBrush, recText);
 
@@ -299,7 +300,7 @@ namespace RalleNix.Controls
 
                 string storyTitle = supportStoryViewer.GetStoryTitle();
                 sizeTitle = Utility.MeasureString(g, storyTitle, Constants.FontBold,
-                    this.ClientRectangle.Right - titleStart - 5);
+                    this.DisplayRectangle.Width - titleStart - 5);
 
                 if (sizeTitle.Height < imageHeight)
                 {
@@ -310,7 +311,7 @@ namespace RalleNix.Controls
                 sizeTitle.Height = nLines * Constants.FontNormalHeight;
 
                 string storyText = supportStoryViewer.GetStoryText();
-                sizeText = Utility.MeasureString(g, storyText, Constants.FontNormal, this.ClientRectangle.Right - 10);
+                sizeText = Utility.MeasureString(g, storyText, Constants.FontNormal, this.DisplayRectangle.Width - 10);
             }
             // The 10 pixels add bottom margin below the text.
             return (int)(sizeTitle.Height + sizeText.Height + 10);

@@ -215,6 +215,17 @@ namespace RalleNix.Server
         {
             bool retVal = false;
 
+            if (SkipToStart(dataStream))
+            {
+                // The reply holds the link the player opens; a blank one means no video.
+                Item.VideoURL = ParseToken(dataStream);
+                retVal = Item.VideoURL.Length > 0;
+                if (!retVal)
+                {
+                    MessageBox.Show(SharedStrings.NoStoryVideoMsg, SharedStrings.AppName);
+                }
+            }
+
             return retVal;
         }
         #endregion Response Processing

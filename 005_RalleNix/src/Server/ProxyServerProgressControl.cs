@@ -246,6 +246,8 @@ namespace RalleNix.Server
             // updates through the public delegates.
             ProxyServer.form = this;
 
+            // The handle is made now, on the UI thread, so the worker's Invoke is marshalled to it.
+            this.CreateHandle();
             // Update forces a paint before a Process thread starts.
             this.Update();
             if (type == ProxyTypes.Process)
