@@ -286,6 +286,21 @@ namespace Tests
 		}
 
 		[Fact]
+		public void ArrowKeysMoveTheSelectionNotTheFocus()
+		{
+			Listed();
+			MainForm form = Open();
+			UI.Pump(() => List(form).GetNumItems() > 0);
+			int before = List(form).GetSelectedIndex();
+			// A key comes in as the message loop takes it: pre-processing first, then the window.
+			Message down = Message.Create(form.Handle, 0x100, (IntPtr)Keys.Down, IntPtr.Zero);
+			if (!form.PreProcessMessage(ref down))
+				UI.Call(form, "WndProc", down);
+			Assert.Equal(before + 1, List(form).GetSelectedIndex());
+			form.CloseEx();
+		}
+
+		[Fact]
 		public void BackStepsInfoItemListAndLeavingSavesTheCaches()
 		{
 			Listed();

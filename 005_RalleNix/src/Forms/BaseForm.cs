@@ -78,6 +78,19 @@ namespace RalleNix.Forms
         }
 
         /// <summary>
+        /// The arrow keys go on to the key handlers, as on the device, instead of moving the focus
+        /// between controls first.
+        /// </summary>
+        protected override bool ProcessDialogKey(Keys keyData)
+        {
+            if (keyData == Keys.Up || keyData == Keys.Down || keyData == Keys.Left || keyData == Keys.Right)
+            {
+                return false;
+            }
+            return base.ProcessDialogKey(keyData);
+        }
+
+        /// <summary>
         /// Re-applies title and command bar sizing on every resize; base OnResize is not called.
         /// </summary>
         protected override void OnResize(EventArgs e)
