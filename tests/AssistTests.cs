@@ -93,38 +93,10 @@ namespace Tests
 			throw new ArgumentException(id);
 		}
 
-		/// <summary>Clicks the command bar button with that ID, which must be offered.</summary>
-		static void Press(MainForm form, int id)
-		{
-			TuxedoCommandBar bar = UI.Get<TuxedoCommandBar>(form, "CommandBar");
-			for (int i = 0; i < bar.Count; i++)
-			{
-				if (bar.GetItem(i).ID == id)
-				{
-					bar.OnCommandBarItemClicked(new TuxedoCommandBarEventArgs(bar.GetItem(i)));
-					return;
-				}
-			}
-			throw new ArgumentException("no button " + id);
-		}
-
-		static bool Offered(MainForm form, int id)
-		{
-			TuxedoCommandBar bar = UI.Get<TuxedoCommandBar>(form, "CommandBar");
-			for (int i = 0; i < bar.Count; i++)
-				if (bar.GetItem(i).ID == id)
-					return true;
-			return false;
-		}
-
 		/// <summary>The number the phone stand-in was last asked to dial.</summary>
 		static string LastCall()
 		{
-			string file = Path.Combine(Suite.Bin, "device", "calls.txt");
-			if (!File.Exists(file))
-				return string.Empty;
-			string[] lines = File.ReadAllLines(file);
-			return lines[lines.Length - 1].Split('\t')[1];
+			return Device.Last("calls.txt")[1];
 		}
 
 		static bool Busy(MainForm form)
@@ -186,7 +158,7 @@ namespace Tests
 			Assert.True(UI.Pump(() => !Busy(form)));
 			Assert.Empty(cache.Items);
 
-			Press(form, 2);
+			UI.Press(form, 2);
 			Assert.True(Busy(form));
 			Assert.True(UI.Pump(() => !Busy(form)));
 			Assert.Equal(Entries, Ids(List(form)));
@@ -258,7 +230,7 @@ namespace Tests
 			CallNowItem info = Choose(form, "CN2");
 			Assert.Equal(MainForm.ViewTypes.CallNowItem, form.ViewType);
 			Assert.True(UI.Get<MenuItem>(form, "menuItemMoreInfo").Enabled);
-			Press(form, 4);
+			UI.Press(form, 4);
 			CallNowControl detail = UI.Get<CallNowControl>(form, "ctrlCallNow");
 			Assert.Equal(MainForm.ViewTypes.CallNowInfo, form.ViewType);
 			Assert.Equal(CallNowControl.ControlMode.Info, detail.Mode);
@@ -270,7 +242,7 @@ namespace Tests
 			info.Detail.LongDesc = "None";
 			Choose(form, "CN2");
 			Assert.False(UI.Get<MenuItem>(form, "menuItemMoreInfo").Enabled);
-			Assert.False(Offered(form, 4));
+			Assert.False(UI.Offered(form, 4));
 			form.CloseEx();
 		}
 
@@ -280,7 +252,7 @@ namespace Tests
 			Listed();
 			MainForm form = Open();
 			Choose(form, "CN2");
-			Press(form, 5);
+			UI.Press(form, 5);
 			Assert.Equal("1-800-358-7468", LastCall());
 			form.CloseEx();
 		}
@@ -306,8 +278,8 @@ namespace Tests
 			Listed();
 			MainForm form = Open();
 			Choose(form, "CN2");
-			Press(form, 4);
-			Press(form, 3);
+			UI.Press(form, 4);
+			UI.Press(form, 3);
 			Assert.Equal(MainForm.ViewTypes.CallNowItem, form.ViewType);
 			UI.Get<MenuItem>(form, "menuItemDone").PerformClick();
 			Assert.Equal(MainForm.ViewTypes.CallNowList, form.ViewType);
@@ -315,7 +287,7 @@ namespace Tests
 
 			string saved = CacheFileTool.CalcCacheFileName("callnow");
 			File.Delete(saved);
-			Press(form, 1);
+			UI.Press(form, 1);
 			Assert.True(form.IsDisposed);
 			Assert.Equal(BaseForm.CommonViewType.ViewOne, form.ReturnType);
 			Assert.True(File.Exists(saved));

@@ -5,6 +5,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
 using System.Windows.Forms;
+using RalleNix.Controls;
 using RalleNix.Data;
 using RalleNix.Miscellaneous;
 using RalleNix.Server.Supercall;
@@ -64,6 +65,36 @@ namespace Tests
 	[CollectionDefinition("Suite")]
 	public class SuiteCollection : ICollectionFixture<Suite>
 	{
+	}
+
+	/// <summary>
+	/// The files the device stand-ins keep in bin/device: e-mail accounts, and what was dialled,
+	/// sent or scheduled.
+	/// </summary>
+	public static class Device
+	{
+		public static readonly string Dir = Path.Combine(Suite.Bin, "device");
+
+		/// <summary>The e-mail accounts on the device, each with SMTP transport.</summary>
+		public static void Accounts(params string[] names)
+		{
+			Directory.CreateDirectory(Dir);
+			File.WriteAllText(Path.Combine(Dir, "accounts.txt"), names.Length == 0 ? "" : string.Join("\tSMTP\n", names) + "\tSMTP\n");
+		}
+
+		/// <summary>The whole file, empty when there is none.</summary>
+		public static string Text(string file)
+		{
+			string path = Path.Combine(Dir, file);
+			return File.Exists(path) ? File.ReadAllText(path) : string.Empty;
+		}
+
+		/// <summary>The fields of the file's last line (outbox.txt: time, kind, account, to, subject, attachments, body).</summary>
+		public static string[] Last(string file)
+		{
+			string[] lines = Text(file).TrimEnd().Split('\n');
+			return lines[lines.Length - 1].Split('\t');
+		}
 	}
 
 	/// <summary>
@@ -133,6 +164,30 @@ namespace Tests
 				System.Threading.Thread.Sleep(20);
 			}
 			return true;
+		}
+
+		/// <summary>Clicks the command bar button with that ID, which must be offered.</summary>
+		public static void Press(Form form, int id)
+		{
+			TuxedoCommandBar bar = Get<TuxedoCommandBar>(form, "CommandBar");
+			for (int i = 0; i < bar.Count; i++)
+			{
+				if (bar.GetItem(i).ID == id)
+				{
+					bar.OnCommandBarItemClicked(new TuxedoCommandBarEventArgs(bar.GetItem(i)));
+					return;
+				}
+			}
+			throw new ArgumentException("no button " + id);
+		}
+
+		public static bool Offered(Form form, int id)
+		{
+			TuxedoCommandBar bar = Get<TuxedoCommandBar>(form, "CommandBar");
+			for (int i = 0; i < bar.Count; i++)
+				if (bar.GetItem(i).ID == id)
+					return true;
+			return false;
 		}
 
 		/// <summary>Calls a method of the object's class or its bases, public or not.</summary>

@@ -26,7 +26,6 @@ namespace Tests
 	[Collection("Suite")]
 	public class MapsTests
 	{
-		static readonly string Device = Path.Combine(Suite.Bin, "device");
 
 		/// <summary>What the licence server reports for MAPS, read into the channel as the client reads it.</summary>
 		static void Licence(string status, DateTime expires)
@@ -103,19 +102,6 @@ namespace Tests
 			UI.Call(form, "SetDefaultCountry", Field(form, "rfOrigCtryField"), "US");
 			UI.Call(form, "SetDefaultCountry", Field(form, "rfDestCtryField"), "US");
 			Do(form, "menuItemRoute_Click");
-		}
-
-		/// <summary>The last message the e-mail stand-in sent: time, kind, account, to, subject, attachments, body.</summary>
-		static string[] LastSent()
-		{
-			string[] lines = File.ReadAllLines(Path.Combine(Device, "outbox.txt"));
-			return lines[lines.Length - 1].Split('\t');
-		}
-
-		static void Accounts(params string[] names)
-		{
-			Directory.CreateDirectory(Device);
-			File.WriteAllText(Path.Combine(Device, "accounts.txt"), string.Join("\tSMTP\n", names) + "\tSMTP\n");
 		}
 
 		/// <summary>Centre of the red mark the map draws on the mapped address.</summary>
@@ -297,7 +283,7 @@ namespace Tests
 		[Fact]
 		public void EMailsTheMapAndTheDirections()
 		{
-			Accounts("Work", "Home");
+			Device.Accounts("Work", "Home");
 			MapRouteForm form = Open();
 			MapIt(form, "Riverton");
 			UI.Answer(f =>
@@ -310,7 +296,7 @@ namespace Tests
 				return DialogResult.OK;
 			});
 			UI.Call(form, "menuItemEmailImage_Click", form, EventArgs.Empty);
-			string[] sent = LastSent();
+			string[] sent = Device.Last("outbox.txt");
 			Assert.Equal(new[] { "EMAIL", "Home", "pat@example.com", string.Format(Strings.MappingSubjectFormat, SharedStrings.AppName) },
 				new[] { sent[1], sent[2], sent[3], sent[4] });
 			Assert.Contains("Riverton", sent[6]);
@@ -320,10 +306,10 @@ namespace Tests
 			File.Delete(sent[5]);
 
 			// One account is taken without asking.
-			Accounts("Work");
+			Device.Accounts("Work");
 			Route(form, "Riverton", "Capitol");
 			UI.Call(form, "menuItemEmailRoute_Click", form, EventArgs.Empty);
-			sent = LastSent();
+			sent = Device.Last("outbox.txt");
 			Assert.Equal("Work", sent[2]);
 			Assert.Contains("Driving directions from Riverton, US to Capitol, US", sent[6]);
 			Assert.Contains("Head west on IL-54\\r\\n\\t5.5 mi, 7 min", sent[6]);
@@ -336,8 +322,8 @@ namespace Tests
 		public void TakesAnAddressFromTheAddressBook()
 		{
 			// Jane has both addresses (home is taken), Rick's company only a business one.
-			Directory.CreateDirectory(Device);
-			File.WriteAllText(Path.Combine(Device, "contacts.txt"),
+			Directory.CreateDirectory(Device.Dir);
+			File.WriteAllText(Path.Combine(Device.Dir, "contacts.txt"),
 				"Jane\tDoe\t\t\t100 Oak Ave\tSpringfield\tIL\t62702\t\t1 Capitol Ave\tSpringfield\tIL\t62704\t\n" +
 				"Rick\tRoe\tAcme\t\t\t\t\t\t\t900 Main St\tSpringfield\tIL\t62703\t\n");
 			MapRouteForm form = Open();
@@ -507,7 +493,7 @@ namespace Tests
 		[Fact]
 		public void SharesTheDirections()
 		{
-			Accounts("Work");
+			Device.Accounts("Work");
 			MapRouteForm form = Open();
 			Route(form, "100 Main St Springfield", "1 Capitol Ave");
 			Assert.Equal(MapRouteForm.ViewTypes.RouteViewer, form.ViewType);
@@ -527,7 +513,7 @@ namespace Tests
 				return DialogResult.OK;
 			});
 			share.PerformClick();
-			string[] sent = LastSent();
+			string[] sent = Device.Last("outbox.txt");
 			Assert.Equal(new[] { "Work", "sam@example.com", "Pocket Express Driving Directions" }, new[] { sent[2], sent[3], sent[4] });
 			Assert.Contains("Head east on Main St", sent[6]);
 			Leave(form);

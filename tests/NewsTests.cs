@@ -26,7 +26,6 @@ namespace Tests
 	[Collection("Suite")]
 	public class NewsTests
 	{
-		static readonly string Device = Path.Combine(Suite.Bin, "device");
 		const int Update = 2, Settings = 3, Back = 4, Full = 5, Mail = 6, Picture = 7, Video = 8;
 
 		static MainForm Open()
@@ -47,30 +46,6 @@ namespace Tests
 		static bool Idle(MainForm form)
 		{
 			return UI.Pump(() => UI.Get<object>(form, "ProxyControl") == null);
-		}
-
-		/// <summary>Clicks the command bar button with that ID, which must be offered.</summary>
-		static void Press(MainForm form, int id)
-		{
-			TuxedoCommandBar bar = UI.Get<TuxedoCommandBar>(form, "CommandBar");
-			for (int i = 0; i < bar.Count; i++)
-			{
-				if (bar.GetItem(i).ID == id)
-				{
-					bar.OnCommandBarItemClicked(new TuxedoCommandBarEventArgs(bar.GetItem(i)));
-					return;
-				}
-			}
-			throw new ArgumentException("no button " + id);
-		}
-
-		static bool Offered(MainForm form, int id)
-		{
-			TuxedoCommandBar bar = UI.Get<TuxedoCommandBar>(form, "CommandBar");
-			for (int i = 0; i < bar.Count; i++)
-				if (bar.GetItem(i).ID == id)
-					return true;
-			return false;
 		}
 
 		static void Key(MainForm form, Keys key)
@@ -96,7 +71,7 @@ namespace Tests
 		/// <summary>Updates every listed category from the category list, as Update there does.</summary>
 		static void Fetch(MainForm form)
 		{
-			Press(form, Update);
+			UI.Press(form, Update);
 			Assert.True(Idle(form));
 		}
 
@@ -123,19 +98,6 @@ namespace Tests
 				}
 			}
 			throw new ArgumentException(number);
-		}
-
-		/// <summary>The last message the e-mail stand-in sent: time, kind, account, to, subject, attachments, body.</summary>
-		static string[] LastSent()
-		{
-			string[] lines = File.ReadAllLines(Path.Combine(Device, "outbox.txt"));
-			return lines[lines.Length - 1].Split('\t');
-		}
-
-		static void Accounts(params string[] names)
-		{
-			Directory.CreateDirectory(Device);
-			File.WriteAllText(Path.Combine(Device, "accounts.txt"), names.Length == 0 ? "" : string.Join("\tSMTP\n", names) + "\tSMTP\n");
 		}
 
 		[Fact]
@@ -212,7 +174,7 @@ namespace Tests
 				Assert.Same(story, Shown(form));
 
 				// The full text is longer than the screen: Down scrolls it, Up comes back to the top.
-				Press(form, Full);
+				UI.Press(form, Full);
 				Assert.True(Idle(form));
 				StoryViewerControl viewer = UI.Get<StoryViewerControl>(form, "StoryViewer");
 				viewer.Refresh();
@@ -257,7 +219,7 @@ namespace Tests
 				Key(form, Keys.Q);
 				Assert.Equal("1001", Shown(form).Number);
 
-				Press(form, Back);
+				UI.Press(form, Back);
 				Assert.Equal(MainForm.ViewTypes.Category, form.ViewType);
 				Key(form, Keys.P);
 				Assert.Equal("US", Stories(form).CategoryID);
@@ -277,7 +239,7 @@ namespace Tests
 			MainForm form = Open();
 			try
 			{
-				Press(form, Update);
+				UI.Press(form, Update);
 				ProxyServerProgressControl progress = UI.Get<ProxyServerProgressControl>(form, "ProxyControl");
 				Assert.Equal(NewsSettings.Instance.SelectedCategories, ((SupercallNews)((SupercallProxyServer)progress.ProxyServer).Items[0]).Categories);
 				Assert.True(Idle(form));
@@ -285,7 +247,7 @@ namespace Tests
 				Assert.Equal(1, NewsItemsCache.Instance.TotalItems("TECHNOLOGY"));
 
 				OpenCategory(form, "US");
-				Press(form, Update);
+				UI.Press(form, Update);
 				progress = UI.Get<ProxyServerProgressControl>(form, "ProxyControl");
 				Assert.Equal("US", ((SupercallNews)((SupercallProxyServer)progress.ProxyServer).Items[0]).Categories);
 				Assert.True(Idle(form));
@@ -309,12 +271,12 @@ namespace Tests
 				OpenCategory(form, "TECHNOLOGY");
 				NewsItem story = OpenStory(form, "1201");
 				Assert.Equal("A new chip halves the power a phone uses while idle.", story.Story);
-				Press(form, Full);
+				UI.Press(form, Full);
 				Assert.True(Idle(form));
 				Assert.Equal("A new chip design halves the power a phone uses while it is idle, its makers said.\n\nThe first phones with the chip are due next year.", Shown(form).Story);
 				Assert.False(story.Summary);
 				Assert.Equal(MainForm.ViewTypes.Story, form.ViewType);
-				Assert.False(Offered(form, Full));
+				Assert.False(UI.Offered(form, Full));
 			}
 			finally
 			{
@@ -339,7 +301,7 @@ namespace Tests
 					shown = viewer.Caption + "|" + viewer.Credit + "|" + viewer.Image.Size;
 					return DialogResult.OK;
 				});
-				Press(form, Picture);
+				UI.Press(form, Picture);
 				Assert.True(UI.Pump(() => shown != null));
 				Assert.Equal("Council members at the vote|City Hall Press|{Width=240, Height=290}", shown);
 				Assert.Equal(MainForm.ViewTypes.Story, form.ViewType);
@@ -359,7 +321,7 @@ namespace Tests
 				Fetch(form);
 				OpenCategory(form, "TOP");
 				OpenStory(form, "1002");
-				Press(form, Video);
+				UI.Press(form, Video);
 				Assert.True(UI.Pump(() => form.ViewType == MainForm.ViewTypes.Video));
 				EmbeddedVideoControl player = UI.Get<EmbeddedVideoControl>(form, "VideoPlayer");
 				Assert.Equal("http://127.0.0.1/video/1002.3gp", player.URL);
@@ -395,7 +357,7 @@ namespace Tests
 		[Fact]
 		public void StoryIsMailedThroughTheChosenAccount()
 		{
-			Accounts("Work", "Home");
+			Device.Accounts("Work", "Home");
 			MainForm form = Open();
 			try
 			{
@@ -411,8 +373,8 @@ namespace Tests
 						mail.rfTo.StrFieldValue = "pat@example.com";
 					return DialogResult.OK;
 				});
-				Press(form, Mail);
-				string[] sent = LastSent();
+				UI.Press(form, Mail);
+				string[] sent = Device.Last("outbox.txt");
 				Assert.Equal(new[] { "EMAIL", "Home", "pat@example.com", "Rail line adds evening trains", story.Story },
 					new[] { sent[1], sent[2], sent[3], sent[4], sent[6] });
 				Assert.Equal(MainForm.ViewTypes.Story, form.ViewType);
@@ -426,7 +388,7 @@ namespace Tests
 		[Fact]
 		public void MissingAccountPictureAndVideoAreReported()
 		{
-			Accounts();
+			Device.Accounts();
 			MainForm form = Open();
 			NewsItem story = null;
 			try
@@ -434,9 +396,9 @@ namespace Tests
 				Fetch(form);
 				OpenCategory(form, "TECHNOLOGY");
 				story = OpenStory(form, "1201");
-				Assert.False(Offered(form, Picture) || Offered(form, Video));
+				Assert.False(UI.Offered(form, Picture) || UI.Offered(form, Video));
 				UI.Answer(f => DialogResult.OK);
-				Press(form, Mail);
+				UI.Press(form, Mail);
 				UI.Call(form, "menuNewsImage_Click", form, EventArgs.Empty);
 				UI.Call(form, "menuNewsVideo_Click", form, EventArgs.Empty);
 				// Flagged with a video the server has no link for: the blank reply is reported too.
@@ -471,7 +433,7 @@ namespace Tests
 				Assert.Equal(0, NewsItemsCache.Instance.UnreadItems("TOP"));
 				Assert.Equal(1, NewsItemsCache.Instance.UnreadItems("US"));
 
-				Press(form, Back);
+				UI.Press(form, Back);
 				UI.Call(form, "menuMarkAllRead_Click", form, EventArgs.Empty);
 				Assert.Equal(0, NewsItemsCache.Instance.UnreadItems("US"));
 			}
@@ -494,7 +456,7 @@ namespace Tests
 					return cancel ? DialogResult.Cancel : DialogResult.OK;
 				});
 				Assert.DoesNotContain(CategoryTitle("HEALTH"), Listed(form));
-				Press(form, Settings);
+				UI.Press(form, Settings);
 				Assert.Contains(CategoryTitle("HEALTH"), Listed(form));
 				cancel = true;
 				UI.Call(form, "menuNewsSettings_Click", form, EventArgs.Empty);
@@ -561,7 +523,7 @@ namespace Tests
 				OpenCategory(form, "TOP");
 				NewsItemsCache.Instance.GetItemsForCategory("TOP").Find(i => i.Number == "1002").ReadStory = false;
 				NewsItem story = OpenStory(form, "1002");
-				Press(form, Video);
+				UI.Press(form, Video);
 				Assert.True(UI.Pump(() => form.ViewType == MainForm.ViewTypes.Video));
 				foreach (string cache in new[] { "newsitems.data", "news_TOP.data" })
 					File.Delete(Path.Combine(Suite.Bin, "cache", cache));

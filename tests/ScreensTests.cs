@@ -80,12 +80,6 @@ namespace Tests
 			UI.Call(settings, "settingsTab_SettingsTabChanged", null, new SettingsTabEventArgs(index));
 		}
 
-		static string Device(string file)
-		{
-			string path = Path.Combine(Suite.Bin, "device", file);
-			return File.Exists(path) ? File.ReadAllText(path) : string.Empty;
-		}
-
 		/// <summary>The premium channels the daily update fetches (the purchase form finds a channel there).</summary>
 		static void PremiumChannels()
 		{
@@ -207,7 +201,7 @@ namespace Tests
 				Assert.False(HomeSettings.ShowNews);
 				Assert.False(ExpressSettings.ShowToolbar);
 				Assert.False(ExpressSettings.Instance.GetPlugin("NEWS").Update);
-				Assert.Contains("AutoUpdate.exe", Device("runat.txt"));
+				Assert.Contains("AutoUpdate.exe", Device.Text("runat.txt"));
 			}
 			finally
 			{
@@ -400,7 +394,7 @@ namespace Tests
 			Check();
 			Assert.False(close);
 			Assert.Equal(new string[] { "InfoItem About", "MoreInfo Info", "InfoItem", SharedStrings.ExpressSettings, "AboutForm" }, seen);
-			Assert.Contains("8005550123", Device("calls.txt"));
+			Assert.Contains("8005550123", Device.Text("calls.txt"));
 		}
 
 		[Fact]
@@ -438,7 +432,7 @@ namespace Tests
 			Check();
 			Assert.Equal("bob@example.com;ann@example.com", to);
 			Assert.Contains(SharedStrings.RecipientMsg, string.Join("\n", UI.Seen.ToArray()));
-			string[] sent = Device("outbox.txt").TrimEnd().Split('\n');
+			string[] sent = Device.Text("outbox.txt").TrimEnd().Split('\n');
 			Assert.Equal(new string[] { "EMAIL", "Home", to }, new ArraySegment<string>(sent[sent.Length - 1].Split('\t'), 1, 3));
 		}
 
@@ -599,7 +593,7 @@ namespace Tests
 				Assert.Equal(new string[] { "ShellScreen", "AutoUpdate" }, seen);
 				Assert.True(HomeSettings.ShowNews && HomeSettings.ShowStocks && HomeSettings.ShowWeather);
 				Assert.Equal(ExpressSettings.AutoUpdateTypes.Every4Hours, ExpressSettings.AutoUpdateType);
-				Assert.Contains("AutoUpdate.exe", Device("runat.txt"));
+				Assert.Contains("AutoUpdate.exe", Device.Text("runat.txt"));
 			}
 			finally
 			{
