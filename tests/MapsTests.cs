@@ -411,6 +411,8 @@ namespace Tests
 					UI.Seen.Add(page.URL);
 				return DialogResult.Cancel;
 			});
+			// Before the first daily update the premium channels are not yet held.
+			PremiumSettings.Instance.Items.Clear();
 			foreach (string menu in new[] { "menuItemSettings_Click", "menuItemAbout_Click", "menuItemPurchase_Click", "menuItemHelp_Click" })
 				UI.Call(form, menu, form, EventArgs.Empty);
 			Assert.Contains(UI.Seen, s => s.EndsWith("|ExpressSettingsForm"));

@@ -1,5 +1,6 @@
 using System.Windows.Forms;
 using RalleNix.Data;
+using RalleNix.Server.Supercall;
 
 namespace RalleNix.Forms
 {
@@ -32,6 +33,15 @@ namespace RalleNix.Forms
 		/// </summary>
 		public static DialogResult ShowFenbenixPurchaseForm(BaseForm parent, string alias)
 		{
+			// The premium channels come with the daily update; before the first one they are
+			// fetched here, so the form finds the channel.
+			if (PremiumSettings.Instance.FindPremiumItemFromAlias(alias) == null)
+			{
+				SupercallProxyServer spServer = new SupercallProxyServer(true);
+				spServer.Items.Add(new SupercallPremiumPurchaseInfo());
+				spServer.Process(false);
+				spServer.ProcessResponse();
+			}
 			SyrafenPurchaseForm form = new SyrafenPurchaseForm();
 			form.FormPurchaseMode = SyrafenPurchaseForm.PurchaseMode.Channels;
 			form.Alias = alias;
