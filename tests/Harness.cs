@@ -16,7 +16,8 @@ namespace Tests
 	/// <summary>
 	/// Shared by the tests that reach the server: the content-server stand-in in-process on a free
 	/// port, the library set up the way the programs' starts do it, and an account made through the
-	/// client's own account request. The device stand-ins keep their files in bin/device.
+	/// client's own account request. The device stand-ins keep their files in bin/device. The
+	/// server keeps its accounts where ./run's server does, so bin/ can be run after the tests.
 	/// </summary>
 	public class Suite : IDisposable
 	{
@@ -31,7 +32,7 @@ namespace Tests
 			Port = ((IPEndPoint)free.LocalEndpoint).Port;
 			free.Stop();
 			Server = new ContentServer.Server();
-			Server.Start(Port, Path.Combine(Bin, "..", "stubs", "server", "data"), Path.Combine(Bin, "test-state"));
+			Server.Start(Port, Path.Combine(Bin, "..", "stubs", "server", "data"), Path.Combine(Bin, "contentserver-state"));
 
 			// Each run starts from a device with nothing cached.
 			foreach (string dir in new string[] { "cache", "prefs" })
