@@ -227,6 +227,7 @@ namespace Tests
 				views.Add(UI.Get<object>(f, "ViewType") + " " + UI.Get<Control>(f, "ctrlReviewConfirmation").Visible);
 				UI.Call(f, "menuItem_Continue_Click", null, EventArgs.Empty);
 				views.Add(UI.Get<object>(f, "ViewType") + " " + UI.Get<MenuItem>(f, "menuItem_TryAgain").Parent.Equals(f.Menu));
+				views.Add(UI.Get<MessageWindowControl>(f, "msgProcessingTx").Strings[0]);
 				UI.Call(f, "menuItem_TryAgain_Click", null, EventArgs.Empty);
 				views.Add(UI.Get<object>(f, "ViewType").ToString());
 				UI.Call(f, "menuItem_Cancel_Click", null, EventArgs.Empty);
@@ -234,10 +235,9 @@ namespace Tests
 			DialogResult result = Helper.ShowFenbenixPurchaseForm(null, "MAPS");
 			Check();
 			Assert.Equal(DialogResult.Cancel, result);
-			Assert.Equal(new string[] { "Review True", "TxFailed True", "TxFailed" }, views);
+			Assert.Equal(new string[] { "Review True", "TxFailed True", "Payment for PRM-MAPS was not accepted: billing is not available.", "TxFailed" }, views);
 			Assert.False(ChannelManagement.Instance.GetChannel("MAPS").Purchased);
-			// Both tries reach no store and say so.
-			Assert.Equal(2, UI.Seen.FindAll(t => t.Contains(SharedStrings.PhoneException.Split('\\')[0])).Count);
+			Assert.DoesNotContain(UI.Seen, t => t.Contains(SharedStrings.PhoneException.Split('\\')[0]));
 		}
 
 		/// <summary>

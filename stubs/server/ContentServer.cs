@@ -131,6 +131,7 @@ namespace ContentServer
                 using (StreamReader r = new StreamReader(ctx.Request.InputStream, Encoding.UTF8))
                     text = r.ReadToEnd();
                 Req req = new Req(ctx.Request.Url.AbsolutePath, text);
+                Console.WriteLine("{0} {1}", req.Page, text);
                 body = Answer(req);
             }
             catch (Exception e)

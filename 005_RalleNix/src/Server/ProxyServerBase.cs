@@ -28,8 +28,8 @@ namespace RalleNix.Server
 
 			bool useRealDomain = dotnetdomain.Equals("1");
 
-			// A configured ContentServer overrides only the plain-HTTP host. The secure host is
-			// always chosen by "usedotnetdomain".
+			// A configured ContentServer overrides both the plain-HTTP and the secure host;
+			// without one, "usedotnetdomain" chooses them.
 			if (Constants.ContentServer.Length > 0)
 			{
 				this.ProtocolNormal = Constants.ContentServer;
@@ -39,7 +39,7 @@ namespace RalleNix.Server
 				this.ProtocolNormal = useRealDomain ? "http://express.dranerel.net" : "http://express.dranerel.com";
 			}
 
-			this.ProtocolSecure = useRealDomain ? "https://store.dranerel.net" : "https://store.dranerel.com";
+			this.ProtocolSecure = Constants.ContentServer.Length > 0 ? Constants.ContentServer : useRealDomain ? "https://store.dranerel.net" : "https://store.dranerel.com";
 		}
 
 		#endregion
