@@ -191,10 +191,18 @@ namespace Tests
 		[Fact]
 		public void UpdateAllSendsOneBatchThatEveryChannelCaches()
 		{
-			// The user's picks, as the server's preferences set them: a weather place and a team.
-			ChannelManagement.UpdateChannelPreferences("WEATHER", new List<string> { "zip:=62701", "city:=Springfield", "state:=IL" });
-			ChannelManagement.UpdateChannelPreferences("SPORTS", new List<string> { "cat:=SPORTS", "league:=mlb", "id:=16", "league:=motor" });
-			// AutoUpdate starts from the saved settings.
+			// The account made through the client's own set-up: its preferences name a weather
+			// place, the news categories and a team.
+			UI.Answer(f =>
+			{
+				if (f.GetType().Name == "NewAccountForm")
+					UI.Call(f, "menuOK_Click", null, EventArgs.Empty);
+				return DialogResult.None;
+			});
+			Assert.Equal(1, Utility.InitializeExpress(true));
+			// AutoUpdate starts from the settings the set-up saved.
+			Assert.True(File.Exists(CacheFileTool.CalcPreferencesFileName("news")) && File.Exists(CacheFileTool.CalcCacheFileName("weather")));
+			NewsSettings.Unload();
 			WeatherCache.Unload();
 			SportsSettings.Unload();
 			ExpressSettings.DailyLastUpdated = DateTime.MinValue;
@@ -213,6 +221,7 @@ namespace Tests
 			Assert.False(Has<SupercallSportsNbaStandings>(items));
 
 			Assert.Equal(2, NewsItemsCache.Instance.TotalItems("TOP"));
+			Assert.True(NewsSettings.Instance.IsCategoryEnabled("TECHNOLOGY") && !NewsSettings.Instance.IsCategoryEnabled("INTL"));
 			Assert.True(WeatherCache.Instance.Items.Find(p => p.PostalCode == "62701").CacheAvailable);
 			Assert.Equal(".DJI", MoneySettings.Instance.Indicies[0].Symbol);
 			Assert.Contains(AstrologySettings.Instance.Items, a => a.Name.StartsWith("Aries"));

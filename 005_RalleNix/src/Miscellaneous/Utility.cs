@@ -1008,6 +1008,15 @@ namespace RalleNix.Miscellaneous
                 // The device id is reloaded before saving so the cache holds the current one.
                 ExpressSettings.LoadDeviceUid();
                 ExpressSettings.SaveToCache();
+                // The account's preferences were applied to these settings; they are saved for
+                // the next program's start.
+                NewsSettings.Instance.SetDirty();
+                NewsSettings.SaveToCache();
+                WeatherCache.Instance.SetDirty();
+                WeatherCache.SaveToCache();
+                MoneySettings.SaveToCache();
+                SportsSettings.SaveToCache();
+                ShowbizSettings.SaveToCache();
                 returnValue = 1;
             }
             // The upgrade check runs on every start, whether or not an account was created.
