@@ -57,6 +57,22 @@ namespace Tests
 			ExpressSettings.SaveToCache();
 		}
 
+		/// <summary>
+		/// Sets Maps' licence on the server (null: none, expiring in days) and has the client learn
+		/// it as the account batch does; the channel's stored dates are cleared first.
+		/// </summary>
+		public static ChannelItem Licence(string status, double days)
+		{
+			Suite.Server.SetChannelStatus("MAPS", status, DateTime.Now.AddDays(days));
+			ChannelItem maps = ChannelManagement.Instance.GetChannel("MAPS");
+			maps.TrialExpiration = maps.PurchaseExpiration = 0;
+			SupercallProxyServer ps = new SupercallProxyServer(true);
+			ps.Items.Add(new SupercallChannelStatus());
+			ps.Process(false);
+			Assert.True(ps.ProcessResponse());
+			return maps;
+		}
+
 		public void Dispose()
 		{
 			Server.Stop();

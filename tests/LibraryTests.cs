@@ -38,8 +38,10 @@ namespace Tests
 		[Fact]
 		public void StringTableFallsBackToEnglish()
 		{
-			File.WriteAllText(Utility.MakeLocalFilename("strings\\Shared.zz.txt"), "S4=Zurueck\n");
+			string file = Utility.MakeLocalFilename("strings\\Shared.zz.txt");
+			File.WriteAllText(file, "S4=Zurueck\n");
 			Table table = new Table("Shared", "zz");
+			File.Delete(file);
 			Assert.Equal("Zurueck", table.GetString("S4"));
 			Assert.Equal(new Table("Shared", "en").GetString("S5"), table.GetString("S5"));
 			Assert.Equal("Cancel", table.GetString("S5"));

@@ -27,20 +27,11 @@ namespace Tests
 	public class MapsTests
 	{
 
-		/// <summary>What the licence server reports for MAPS, read into the channel as the client reads it.</summary>
-		static void Licence(string status, DateTime expires)
-		{
-			Suite.Server.SetChannelStatus("MAPS", status, expires);
-			SupercallProxyServer sc = new SupercallProxyServer(true);
-			sc.Items.Add(new SupercallChannelStatus());
-			sc.Process(false);
-			Assert.True(sc.ProcessResponse());
-		}
-
 		static MapRouteForm Open()
 		{
 			UI.Answer(f => DialogResult.Cancel);
 			MapRouteForm form = new MapRouteForm();
+			Assert.True(form.CanLaunch());
 			form.Show();
 			Assert.True(UI.Pump(() => form.ViewType == MapRouteForm.ViewTypes.Maps));
 			return form;
@@ -427,7 +418,6 @@ namespace Tests
 		[Fact]
 		public void StartsOnAnAddressFromItsCommandLine()
 		{
-			Licence("Trial", DateTime.Now.AddDays(20));
 			MethodInfo start = typeof(MapRouteForm).Assembly.GetType("Maps.Program").GetMethod("Open", BindingFlags.NonPublic | BindingFlags.Static);
 			List<string> seen = new List<string>();
 			// Once the form is up and its request done, note what it shows and close it.
@@ -476,7 +466,7 @@ namespace Tests
 		[Fact]
 		public void AnExpiredTrialKeepsMapsClosed()
 		{
-			Licence("Trial", DateTime.Now.AddDays(-1));
+			Suite.Licence("Trial", -1);
 			try
 			{
 				UI.Answer(f => DialogResult.Cancel);
@@ -488,7 +478,7 @@ namespace Tests
 			}
 			finally
 			{
-				Licence("Trial", DateTime.Now.AddDays(20));
+				Suite.Licence(null, 0);
 			}
 		}
 

@@ -91,27 +91,11 @@ namespace Tests
 			Assert.True(ps.ProcessResponse());
 		}
 
-		/// <summary>
-		/// Sets Maps' licence on the server (null: none, expiring in days) and has the client learn
-		/// it as the account batch does; the channel's stored dates are cleared first.
-		/// </summary>
-		static ChannelItem Licence(string status, double days)
-		{
-			Suite.Server.SetChannelStatus("MAPS", status, DateTime.Now.AddDays(days));
-			ChannelItem maps = ChannelManagement.Instance.GetChannel("MAPS");
-			maps.TrialExpiration = maps.PurchaseExpiration = 0;
-			SupercallProxyServer ps = new SupercallProxyServer(true);
-			ps.Items.Add(new SupercallChannelStatus());
-			ps.Process(false);
-			Assert.True(ps.ProcessResponse());
-			return maps;
-		}
-
 		[Fact]
 		public void PurchasesTabShowsTheStatusCancelsAndRenews()
 		{
 			PremiumChannels();
-			Licence("Purchase", 30);
+			Suite.Licence("Purchase", 30);
 			List<string> seen = new List<string>();
 			Work(DialogResult.Yes, "ExpressSettingsForm", (Action<Form>)delegate (Form f)
 			{
@@ -136,7 +120,7 @@ namespace Tests
 			}
 			finally
 			{
-				Licence(null, 0);
+				Suite.Licence(null, 0);
 			}
 		}
 
@@ -220,7 +204,7 @@ namespace Tests
 		public void ChannelPurchaseGoesFromReviewToProcessingAndEndsUnpaid()
 		{
 			PremiumChannels();
-			Licence(null, 0);
+			Suite.Licence(null, 0);
 			List<string> views = new List<string>();
 			Work(DialogResult.Yes, "SyrafenPurchaseForm", (Action<Form>)delegate (Form f)
 			{
@@ -513,7 +497,7 @@ namespace Tests
 		[Fact]
 		public void TrialStartIsRefusedByTheServerAndNoTrialIsRecorded()
 		{
-			ChannelItem maps = Licence(null, 0);
+			ChannelItem maps = Suite.Licence(null, 0);
 			Work(DialogResult.OK, "TrialForm", (Action<Form>)delegate (Form f) { });
 			ChannelManagement.CanLaunch("MAPS");
 			Check();
@@ -525,7 +509,7 @@ namespace Tests
 		public void TrialEndingWithinAWeekWarnsAndContinues()
 		{
 			string view = null;
-			Licence("Trial", 3);
+			Suite.Licence("Trial", 3);
 			Work(DialogResult.OK, "TrialForm", (Action<Form>)delegate (Form f)
 			{
 				view = UI.Get<object>(f, "ViewType").ToString();
@@ -539,7 +523,7 @@ namespace Tests
 			}
 			finally
 			{
-				Licence(null, 0);
+				Suite.Licence(null, 0);
 			}
 		}
 
@@ -548,7 +532,7 @@ namespace Tests
 		{
 			PremiumChannels();
 			List<string> seen = new List<string>();
-			Licence("Trial", -1);
+			Suite.Licence("Trial", -1);
 			Work(DialogResult.Yes, "TrialForm", (Action<Form>)delegate (Form f)
 			{
 				seen.Add(UI.Get<object>(f, "ViewType").ToString());
@@ -568,7 +552,7 @@ namespace Tests
 			}
 			finally
 			{
-				Licence(null, 0);
+				Suite.Licence(null, 0);
 			}
 		}
 
