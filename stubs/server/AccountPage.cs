@@ -67,7 +67,6 @@ namespace ContentServer
                 case "PUR_validate_carrierbill":
                     Error("Payment for " + P(1) + " was not accepted: billing is not available.");
                     break;
-                case "SAU_sa_au": o.T("start", "true"); break;
                 default: o.T("s:=error unknown command " + cmd + "|"); break;
             }
         }

@@ -1,7 +1,7 @@
 // Local stand-in for the content server: express30_sc.php, the content batch of the AutoUpdate run
 // and the channel screens (c=NEWS_n_apf,WEA_w_wf,...; parameters &{PRODUCT}_p{k}_{i}=). Each item's
 // section ends with </{CMD}>. News, UClick and astrology, weather and ski, stock indices and quotes,
-// movies, currencies, travel numbers; sports go to Sports.
+// movies; sports go to Sports.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -43,17 +43,13 @@ namespace ContentServer
                 case "NEWS_n_apf":
                 case "UCL_n_ucl":
                     if (P(2) == "ASTROLOGY") Astrology();
-                    else if (P(1) == "cl") Categories();
                     else News();
                     break;
                 case "WEA_w_wf": Weather(); break;
                 case "WEA_w_ski": Ski(); break;
                 case "STI_s_i": Quotes("indicies-", null); break;
                 case "MON_s_bl": Quotes("symbols-", P(1).Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries)); break;
-                case "MOV_m_sl": new Movies(srv, o).Answer(P(1), P(2), P(3)); break;
-                case "CCV_cc_cl": Travel.Currencies(srv, o); break;
-                case "TRAV_u_web": Travel.Links(srv, o); break;
-                case "SAU_sa_au": o.T("start", "true"); break;
+                case "MOV_m_sl": new Movies(srv, o).Answer(P(1), P(2)); break;
                 default:
                     if (product == "SPO") new Sports(srv, cmd.Substring(7).ToUpper()).Answer(o, P(1), P(2), P(3));
                     else o.T("error unknown command " + cmd + "|");
@@ -85,14 +81,6 @@ namespace ContentServer
         }
 
         public static string Stamp(string hoursAgo) { return DateTime.Now.AddHours(-Db.Num(hoursAgo)).ToString("yyyy-MM-dd HH:mm:ss"); }
-
-        /// <summary>p1=cl: the category list (the client reads only the first token).</summary>
-        void Categories()
-        {
-            List<string[]> cats = Db.Kind(srv.DataDir, "news.txt", "cat");
-            o.T("start", "categories-" + cats.Count);
-            foreach (string[] c in cats) o.T(c[0], c[1]);
-        }
 
         /// <summary>
         /// Laid out as SupercallAstrology reads it: ASTROLOGY, 1, Astrology, 1, a date, the birthday

@@ -285,7 +285,6 @@ namespace ContentServer
 
         public bool Wifi { get { return Get("wifi") == "y"; } }
         public string Who { get { return Wifi ? Get("e") : Get("phn"); } }
-        public bool Metric { get { return Get("p3") == "metric"; } }
 
         static string Decode(string s)
         {

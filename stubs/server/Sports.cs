@@ -1,7 +1,7 @@
 // Local stand-in for the content server: the SPO_bs_* items ('~' after every token). Teams and
 // games of sports.txt (game days are offsets from today), drivers, races and results of race.txt.
-// Standings, records, polls, week summaries, scoreboards and driver rankings are computed from the
-// game scores and race results.
+// Standings, records, polls, week summaries and driver rankings are computed from the game scores
+// and race results.
 using System;
 using System.Collections.Generic;
 
@@ -64,11 +64,6 @@ namespace ContentServer
 
         public void Answer(Reply o, string p1, string p2, string p3)
         {
-            if (p1 == "game_info")
-            {
-                o.T("no-game-info");
-                return;
-            }
             o.T("start");
             string list = p2.IndexOf(':') >= 0 ? p2.Substring(p2.IndexOf(':') + 1) : "";
             if (sport == "F1" || sport == "NASCAR")
@@ -76,10 +71,8 @@ namespace ContentServer
                 Racing r = new Racing(srv, sport, o);
                 if (p1 == "standings") r.Drivers((int)Db.Num(p3));
                 else if (p1 == "events") r.Events();
-                else if (p1 == "results") r.Results(p2);
                 else o.T("no-data");
             }
-            else if (sport == "SCOREBOARD") Scoreboard(o, p2);
             else if (p1 == "team_list" && p2 == "conf") Conferences(o);
             else if (p1 == "team_list") Teams(o);
             else if (p2.StartsWith("standings")) Standings(o, list);
@@ -316,46 +309,6 @@ namespace ContentServer
             r.Sort(ByRecord);
             return r.GetRange(0, Math.Min(25, r.Count));
         }
-
-        /// <summary>
-        /// p2 "mlb,nba,...,ncaaf:SEC;ACC": an update interval, "sports-N", then per league "sport-i",
-        /// its name and the previous, current and future days of its games or races.
-        /// </summary>
-        void Scoreboard(Reply o, string p2)
-        {
-            string[] leagues = p2.Split(',');
-            o.T(300, "sports-" + leagues.Length);
-            for (int i = 0; i < leagues.Length; i++)
-            {
-                string[] lc = leagues[i].Split(':');
-                o.T("sport-" + (i + 1), lc[0]);
-                string key = lc[0].ToUpper();
-                if (key == "F1" || key == "NASCAR") new Racing(srv, key, o).Scoreboard();
-                else new Sports(srv, key).Board(o, lc.Length > 1 ? lc[1] : "");
-            }
-        }
-
-        void Board(Reply o, string list)
-        {
-            List<Game> week = Week(list);
-            if (week.Count == 0)
-            {
-                o.T("no-week-schedule");
-                return;
-            }
-            foreach (string grp in new string[] { "pdays", "cdays", "fdays" })
-            {
-                List<List<Game>> days = Days(week, grp);
-                o.T(grp + "-" + days.Count);
-                foreach (List<Game> day in days)
-                {
-                    o.T("day", day[0].Day.ToString("MM/dd/yyyy"), "games-" + day.Count);
-                    foreach (Game g in day)
-                        if (grp == "fdays") o.T("game", g.Away, g.Home, g.Time);
-                        else o.T("game", g.Away, g.Home, g.Played ? g.Score : "0-0", g.Winner, g.Played ? "Final" : "Scheduled", g.Played ? "F" : "", g.Played ? "" : g.Time);
-                }
-            }
-        }
     }
 
     /// <summary>F1 and NASCAR: drivers, races and results of race.txt; standings from the results.</summary>
@@ -443,51 +396,6 @@ namespace ContentServer
                 o.T("event", e[1], e[2], e[3], e[4], Db.Day(e[5]).ToString("MM/dd/yyyy"), e[6], e[7], e[8]);
                 if (F1) o.T(25, res.Count > 0 ? "Final" : "Scheduled", w[2], w[3], e[9], "", "", "", "");
                 else o.T(43, "", res.Count > 0 ? "Final" : "Scheduled", w[2], w[3], e[9], "", "", "", "", "", "", "", "", "", "", "", "", "", "");
-            }
-        }
-
-        /// <summary>p2 the race name or code: "results", "results-N", per finisher a record token and the result fields.</summary>
-        public void Results(string race)
-        {
-            string[] e = events.Find(delegate (string[] x) { return x[3] == race || x[2] == race; });
-            List<string[]> res = e == null ? new List<string[]>() : Of(e[2]);
-            res.Sort(delegate (string[] a, string[] b) { return Db.Num(a[3]).CompareTo(Db.Num(b[3])); });
-            o.T("results", "results-" + res.Count);
-            foreach (string[] r in res)
-            {
-                string[] d = Driver(r[2]);
-                o.T("result", e[1], e[2], d[1], d[2], d[3], "");
-                if (!F1) o.T("");
-                o.T(r[4], r[3], r[5], r[6], d[5], d[4], r[7]);
-                if (F1) o.T(Points(r), 0);
-                else o.T(0, Points(r), r[3] == "1" ? 5 : 0, 0);
-            }
-        }
-
-        /// <summary>The series' races of the week for the scoreboard, grouped by day.</summary>
-        public void Scoreboard()
-        {
-            List<string[]> week = events.FindAll(delegate (string[] e) { return Math.Abs(Db.Num(e[5])) <= 3; });
-            if (week.Count == 0)
-            {
-                o.T("no-week-schedule");
-                return;
-            }
-            foreach (string grp in new string[] { "pdays", "cdays", "fdays" })
-            {
-                List<string[]> days = week.FindAll(delegate (string[] e)
-                {
-                    double d = Db.Num(e[5]);
-                    return grp == "pdays" ? d < 0 : grp == "cdays" ? d == 0 : d > 0;
-                });
-                o.T(grp + "-" + days.Count);
-                foreach (string[] e in days)
-                {
-                    List<string[]> res = Of(e[2]);
-                    string[] win = res.Find(delegate (string[] r) { return r[3] == "1"; });
-                    o.T("day", Db.Day(e[5]).ToString("MM/dd/yyyy"), "games-1", "race", e[1], e[3], e[4], e[6], e[7], res.Count > 0 ? "Final" : "Scheduled");
-                    if (grp == "pdays") o.T(win == null ? "" : Driver(win[2])[2] + " " + Driver(win[2])[3]);
-                }
             }
         }
     }
