@@ -12,9 +12,8 @@ using News.Data;
 namespace News.Forms
 {
     /// <summary>
-    /// Edits NewsSettings: the categories shown, the stories per category, summary or full text,
-    /// thumbnail images and whether a mailed summary is sent in full. Done writes the changes back
-    /// and marks the settings dirty; Cancel leaves them untouched.
+    /// Edits NewsSettings: the categories shown, the stories per category, summary or full text.
+    /// Done writes the changes back and marks the settings dirty; Cancel leaves them untouched.
     /// </summary>
     public class NewsSettingsForm : BaseForm
     {
@@ -34,13 +33,8 @@ namespace News.Forms
         /// One check box per category, in NewsSettings order; the field name is the CategoryID.
         /// </summary>
         private List<RenderedCheckBox> rfCategories = new List<RenderedCheckBox>();
-        /// <summary>
-        /// For the Yes/No combos index 0 means Yes and 1 means No, as in ExpressSettingsForm.
-        /// </summary>
         private RenderedComboBox rfNumStories;
         private RenderedComboBox rfStoryType;
-        private RenderedComboBox rfThumbnails;
-        private RenderedComboBox rfShareFull;
 
         public NewsSettingsForm()
         {
@@ -60,12 +54,8 @@ namespace News.Forms
 
             rfNumStories = new RenderedComboBox("numstories", settings.NumStories.ToString(), Array.IndexOf(StoryCounts, settings.NumStories), Strings.StoriesPerCategory + ":");
             rfStoryType = new RenderedComboBox("storytype", settings.SummaryOnly ? Strings.Summary : Strings.FullText, settings.SummaryOnly ? 0 : 1, Strings.StoryType + ":");
-            rfThumbnails = new RenderedComboBox("thumbnails", settings.ThumbnailImages ? SharedStrings.Yes : SharedStrings.No, settings.ThumbnailImages ? 0 : 1, Strings.ThumbnailImages + ":");
-            rfShareFull = new RenderedComboBox("sharefull", settings.ShareFull ? SharedStrings.Yes : SharedStrings.No, settings.ShareFull ? 0 : 1, Strings.ShareFullStory + ":");
             rcForm.AddField(rfNumStories);
             rcForm.AddField(rfStoryType);
-            rcForm.AddField(rfThumbnails);
-            rcForm.AddField(rfShareFull);
 
             rcForm.CustomFormActivateItem += new CustomFormActivateItem(rcForm_CustomFormActivateItem);
             rcForm.LocalizeControl();
@@ -104,12 +94,6 @@ namespace News.Forms
                     erc.Items.Add(Strings.FullText);
                     erc.SelectedIndex = rfStoryType.IntFieldValue;
                     break;
-                case "thumbnails":
-                case "sharefull":
-                    erc.Items.Add(SharedStrings.Yes);
-                    erc.Items.Add(SharedStrings.No);
-                    erc.SelectedIndex = ((RenderedField)e.Item).IntFieldValue;
-                    break;
             }
         }
 
@@ -130,8 +114,6 @@ namespace News.Forms
             if (rfNumStories.IntFieldValue >= 0 && rfNumStories.IntFieldValue < StoryCounts.Length)
                 settings.NumStories = StoryCounts[rfNumStories.IntFieldValue];
             settings.SummaryOnly = rfStoryType.IntFieldValue == 0;
-            settings.ThumbnailImages = rfThumbnails.IntFieldValue == 0;
-            settings.ShareFull = rfShareFull.IntFieldValue == 0;
 
             settings.SetDirty();
         }

@@ -50,8 +50,6 @@ namespace News.Data
 		public static String Summary { get { return Instance.GetString( "S8" ); } }
 		public static String FullText { get { return Instance.GetString( "S9" ); } }
 		public static String StoryType { get { return Instance.GetString( "S10" ); } }
-		public static String ThumbnailImages { get { return Instance.GetString( "S11" ); } }
-		public static String ShareFullStory { get { return Instance.GetString( "S12" ); } }
 		#endregion
 	}
 }

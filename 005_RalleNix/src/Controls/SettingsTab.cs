@@ -6,12 +6,18 @@ using System.Windows.Forms;
 using RalleNix.Handler_Support;
 using RalleNix.Interfaces;
 using RalleNix.Miscellaneous;
+using RalleNix.Data;
 
 namespace RalleNix.Controls
 {
+    #region Event Definitions
+    /// <summary>
+    /// Settings tab events for a change and a click, both carrying SettingsTabEventArgs.
+    /// </summary>
     public delegate void SettingsTabClicked(object sender, SettingsTabEventArgs e);
 
     public delegate void SettingsTabChanged(object sender, SettingsTabEventArgs e);
+    #endregion // Event Definitions
 
     /// <summary>
     /// Shows the selected entry of Items inside a nine-part framed border and raises events when

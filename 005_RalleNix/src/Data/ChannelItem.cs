@@ -337,7 +337,7 @@ namespace RalleNix.Data
                 form.ShowDialog();
                 if (form.Action == TrialForm.CMDBAR_CONTINUE)
                 {
-                    // Okay allows launch even from an expired form, so the form's buttons decide
+                    // Continue allows launch even from an expired form, so the form's buttons decide
                     // whether this can happen.
                     doAction = true;
                 }

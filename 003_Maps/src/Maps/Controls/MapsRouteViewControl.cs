@@ -143,7 +143,8 @@ namespace Maps.Controls
 			string shortFormat = Strings.MapsRouteFormat3_EN;
 	
 			int legsCount = proxy.RouteResult.Legs.Count;
-			int iWidth = ClientRectangle.Width;
+			// DisplayRectangle leaves out the scroll bar (Mono's ClientRectangle includes it).
+			int iWidth = DisplayRectangle.Width;
 			int iHeight = 0;
 
 			// Choose bettwen miles/kilometers strings
@@ -230,7 +231,7 @@ namespace Maps.Controls
 			Rectangle rr = this.ClientRectangle, rectangle = new Rectangle(
 				rr.Left + iOffset, 
 				this.AutoScrollPosition.Y,
-				this.ClientRectangle.Width - iOffset - 2, 
+				this.DisplayRectangle.Width - iOffset - 2, 
 				0);
 			StringFormat format = new StringFormat();
 

@@ -2454,7 +2454,8 @@ namespace Maps.Forms
 
 		/// <summary>
 		/// The command bar and menu are removed while the full-screen dialog is open, then restored
-		/// from the current settings.
+		/// from the current settings. The menu comes back first, so that showing the bar docks it
+		/// within the client area the menu leaves.
 		/// </summary>
 		private void menuItemFullScreen_Click(object sender, EventArgs e)
 		{
@@ -2467,8 +2468,8 @@ namespace Maps.Forms
 			ivf.Image = ps.MapImage;
 			ivf.ShowDialog();
 			this.Activate();
-			CommandBar.Visible = ExpressSettings.ShowToolbar;
 			this.Menu = imageMenu;
+			CommandBar.Visible = ExpressSettings.ShowToolbar;
 		}
 
 		#endregion
