@@ -33,13 +33,13 @@ namespace RalleNix.Server
 			if (Constants.ContentServer.Length > 0)
 			{
 				this.ProtocolNormal = Constants.ContentServer;
+				this.ProtocolSecure = Constants.ContentServer;
 			}
 			else
 			{
 				this.ProtocolNormal = useRealDomain ? "http://express.dranerel.net" : "http://express.dranerel.com";
+				this.ProtocolSecure = useRealDomain ? "https://store.dranerel.net" : "https://store.dranerel.com";
 			}
-
-			this.ProtocolSecure = Constants.ContentServer.Length > 0 ? Constants.ContentServer : useRealDomain ? "https://store.dranerel.net" : "https://store.dranerel.com";
 		}
 
 		#endregion
