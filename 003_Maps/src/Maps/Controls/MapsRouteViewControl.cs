@@ -153,9 +153,10 @@ namespace Maps.Controls
 				shortFormat = Strings.MapsRouteFormat3_M;
 			}
 
-			// Substract the image size from available width
-			if(legsCount > 0)
-				iWidth -= proxy.RouteResult.Legs[0].Image.Width - 4;
+			// Substract the image size and the margins used when rendering from available width
+			if(legsCount > 0 && proxy.RouteResult.Legs[0].Image != null)
+				iWidth -= proxy.RouteResult.Legs[0].Image.Width;
+			iWidth -= Configuration.ScaleX(6) + 2;
 
 			// Calculate the required height for each leg and the height of the control
 			// based on the available width
@@ -176,12 +177,12 @@ namespace Maps.Controls
 				leg.Height = Constants.FontBoldHeight + Constants.FontNormalHeight;
 
 				// A third line is added only when the directions overflow the width and the
-				// overflow is narrower than the bold text. For example, a width of 200, directions
-				// of 250 and bold text of 80 give -30, which adds a line.
+				// overflow does not fit beside the bold text. For example, a width of 200, directions
+				// of 250 and bold text of 160 give -10, which adds a line.
 				if(measuredFirstLineWidth > iWidth)
 				{
 					// Add the space for the text in the second line
-					int leftWidth = measuredFirstLineWidth - iWidth - measuredTextWidth;
+					int leftWidth = iWidth - (measuredFirstLineWidth - iWidth) - measuredTextWidth;
 
 					if(leftWidth < 0)
 						leg.Height += Constants.FontNormalHeight;
