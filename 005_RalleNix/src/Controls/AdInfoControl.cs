@@ -58,6 +58,7 @@ namespace RalleNix.Controls
                 _Item = value;
                 hiddenPanel.Size = new Size(1, CalcTotalHeight());
                 AutoScrollPosition = new Point(0, 0);
+                Invalidate();
             }
         }
 
