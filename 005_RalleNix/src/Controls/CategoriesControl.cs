@@ -174,7 +174,7 @@ namespace RalleNix.Controls
         protected override void OnMouseDown(MouseEventArgs e)
         {
             Point pt = new Point(e.X, e.Y);
-            for (int i = FirstVisibleIndex; i <= LastVisibleIndex; i++)
+            for (int i = FirstVisibleIndex; i <= LastVisibleIndex && i < CategoryRects.Count; i++)
             {
                 if (CategoryRects[i].Contains(pt))
                 {
@@ -196,7 +196,7 @@ namespace RalleNix.Controls
         protected override void OnMouseUp(MouseEventArgs e)
         {
             Point pt = new Point(e.X, e.Y);
-            for (int i = FirstVisibleIndex; i <= LastVisibleIndex; i++)
+            for (int i = FirstVisibleIndex; i <= LastVisibleIndex && i < CategoryRects.Count; i++)
             {
                 if (CategoryRects[i].Contains(pt))
                 {
@@ -288,7 +288,7 @@ namespace RalleNix.Controls
                         break;
 
                     ISupportCategoriesControl ni = Items[iHelperPos];
-                    if (ni != null)
+                    if (ni != null && ni.CategoryImage != null)
                     {
                         Image Icon = ni.CategoryImage;
 
