@@ -109,14 +109,14 @@ namespace RalleNix.Controls.DataEntry
             {
                 writer.Write(item.Name);
                 // A bound field's current value is saved in preference to the stored copy. Entries
-                // loaded but never rebound keep an empty string and -1, not their loaded values.
+                // loaded but never rebound keep their stored values.
                 if (item.field != null) {
                     writer.Write(item.field.StrFieldValue);
                     writer.Write(item.field.IntFieldValue);
                 }
                 else {
-                    writer.Write(string.Empty);
-                    writer.Write(-1);
+                    writer.Write(item.StrValue);
+                    writer.Write(item.IntValue);
                 }
                 
             }
