@@ -42,6 +42,26 @@ namespace RalleNix.Controls.DataEntry
 			CtrlFocused = false;
 		}
 
+		protected override void Dispose(bool disposing)
+		{
+			if (disposing)
+			{
+				if (imgOn != null)
+				{
+					imgOn.Dispose();
+					imgOn = null;
+				}
+				if (imgOff != null)
+				{
+					imgOff.Dispose();
+					imgOff = null;
+				}
+				bImagesLoaded = false;
+				memGraphics.Dispose();
+			}
+			base.Dispose(disposing);
+		}
+
 		protected void LoadImages()
 		{
 			imgOn = new Bitmap(Utility.MakeLocalFilename("Images\\check_on.bmp"));
