@@ -177,20 +177,25 @@ namespace RalleNix.Controls.DataEntry
             {
                 _Format = value;
 
-                // AM/PM is re-enabled only for Time. Long keeps the previous internal format.
+                // AM/PM is re-enabled only for Time or a custom format containing tt. Long keeps the
+                // previous internal format.
                 bUsesAMPM = false;
 
                 switch (_Format)
                 {
                     case DateTimePickerFormat.Custom:
                         InternalCustomFormat = string.Empty;
+                        if (_CustomFormat != string.Empty)
+                            CustomFormat = _CustomFormat;
                         break;
                     case DateTimePickerFormat.Short:
                         InternalCustomFormat = "MM/dd/yy";
+                        ApplyPartTypes(InternalCustomFormat);
                         break;
                     case DateTimePickerFormat.Time:
                         InternalCustomFormat = "hh:mm tt";
                         bUsesAMPM = true;
+                        ApplyPartTypes(InternalCustomFormat);
                         break;
                     case DateTimePickerFormat.Long:
                         break;
@@ -543,8 +548,8 @@ namespace RalleNix.Controls.DataEntry
                     {
                         case CursorLocation.Hour_12_h:
                         case CursorLocation.Hour_12_hh:
-                            // Values of 2 or less wrap to 12 when AM/PM is used, otherwise to 23.
-                            if (nVal > 2)
+                            // Values of 1 or less wrap to 12 when AM/PM is used, otherwise to 23.
+                            if (nVal > 1)
                                 nVal--;
                             else if (bUsesAMPM)
                                 nVal = 12;
@@ -553,7 +558,7 @@ namespace RalleNix.Controls.DataEntry
                             break;
                         case CursorLocation.Hour_24_h:
                         case CursorLocation.Hour_24_hh:
-                            if (nVal > 2)
+                            if (nVal > 0)
                                 nVal--;
                             else
                                 nVal = 23;
@@ -634,7 +639,7 @@ namespace RalleNix.Controls.DataEntry
                             if (nVal < 23)
                                 nVal++;
                             else
-                                nVal = 1;
+                                nVal = 0;
                             break;
                         case CursorLocation.Second:
                         case CursorLocation.Minute:
@@ -767,6 +772,16 @@ namespace RalleNix.Controls.DataEntry
             // Marks the key handled only on Smartphone, so it is not processed further there.
             if (Configuration.IsSmartphone)
                 e.Handled = true;
+        }
+
+        /// <summary>
+        /// Sets the part types for a built-in format while keeping the stored CustomFormat.
+        /// </summary>
+        private void ApplyPartTypes(string format)
+        {
+            string saved = _CustomFormat;
+            CustomFormat = format;
+            _CustomFormat = saved;
         }
 
         private string PartFormat(CursorLocation loc)
