@@ -257,7 +257,7 @@ namespace RalleNix.Controls.DataEntry
                 RenderItems(g, this.ClientRectangle);
 
                 // if we have a control do not turn that into bitmap, draw the currently selected control over the bitmap.
-                if (RenderedControl.control != null)
+                if (RenderedControl.control != null && RenderedControl.control.Parent == this)
                 {
                     RenderedField field = GetSelectedItem() as RenderedField;
                     if (field != null)
@@ -952,6 +952,13 @@ namespace RalleNix.Controls.DataEntry
 
                 if (field.GetValueRect().IsEmpty)
                     LayoutControls();
+
+                if (control != null && control.Parent != this)
+                {
+                    RenderedControl owner = control.Parent as RenderedControl;
+                    if (owner != null)
+                        owner.EndEditMode();
+                }
 
                 control = field.CreateControl(posVScroll, TypedBeforeEdit);
                 if (control != null)
