@@ -231,7 +231,7 @@ namespace RalleNix.Controls.DataEntry
 
         /// <summary>
         /// This starts from -1 and uses only an explicit textFont and the icon. With neither set,
-        /// Height stays -1, not the base class's one-line height.
+        /// Height falls back to the base class's one-line height.
         /// </summary>
         protected void CalcHeight()
         {
@@ -262,6 +262,11 @@ namespace RalleNix.Controls.DataEntry
                 {
                     Height = IconImage.Height;
                 }
+            }
+
+            if (Height == -1)
+            {
+                Height = Constants.FontNormalHeight;
             }
         }
 
