@@ -54,7 +54,7 @@ namespace RalleNix.Data
 			{
 				_type = value;
 				string[] parts = Regex.Split(_type, "://");
-				ActionInfo = parts[1];
+				ActionInfo = parts.Length > 1 ? parts[1] : String.Empty;
 
 				switch (parts[0].ToLower())
 				{
