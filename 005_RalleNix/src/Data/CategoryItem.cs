@@ -49,7 +49,7 @@ namespace RalleNix.Data
 
 		public override int GetHashCode()
 		{
-			return base.GetHashCode();
+			return this.CategoryID == null ? 0 : this.CategoryID.GetHashCode();
 		}
 
 		string ISupportCategoriesControl.CategoryID
