@@ -47,6 +47,7 @@ namespace RalleNix.Data
 		{
             Logger.@global.entering("FreeDownloadProxyServer", "ProcessResponse");
 			bool success = false;
+			FileStream fs = null;
 
 			try
 			{
@@ -54,7 +55,7 @@ namespace RalleNix.Data
 				// discarded, and the file still closes with whatever was already written.
 				int bytesToRead = 16384;
 				byte[] buffer = new byte[bytesToRead];
-				FileStream fs = new FileStream(this.LocalFile, FileMode.Create);
+				fs = new FileStream(this.LocalFile, FileMode.Create);
 				int ret = this.dataStream.Read(buffer, 0, bytesToRead);
 				fs.Write(buffer, 0, ret);
 				while (ret > 0)
@@ -75,10 +76,12 @@ namespace RalleNix.Data
 			catch
 			{
                 Logger.@global.warning("exception caught");
+				if (fs != null)
+					fs.Close();
 			}
 
 			// Runs after the catch too, so the response stream is always released. The FileStream
-			// is not closed if Write throws.
+			// is closed in the catch if Write throws.
 			this.CleanupRequest();
 			
 			return success;
