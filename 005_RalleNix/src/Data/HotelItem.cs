@@ -115,7 +115,8 @@ namespace RalleNix.Data
 				if (bHasDetails)
 				{
 					Details = new HotelDetailItem();
-					Details.Deserialize(reader, version);
+					if (!Details.Deserialize(reader, version))
+						return false;
 				}
 				else
 				{
