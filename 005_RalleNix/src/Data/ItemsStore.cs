@@ -41,7 +41,7 @@ namespace RalleNix.Data
 			raw			=	reader.ReadString();
 			switch( datatype )
 			{
-				case "string":
+				case "String":
 					data	=	this.raw;
 					raw		=	string.Empty;
 					break;
