@@ -421,7 +421,8 @@ namespace RalleNix.Data
         if (strOldScheme.IndexOf("express", StringComparison.OrdinalIgnoreCase) == -1)
            ChangeSchemeName(doc);
         RemoveExpressPlugins(doc);
-        AddExpressPlugins(doc);
+        if (bEnable)
+          AddExpressPlugins(doc);
 
         doc.Save(strNewScheme);
       }
