@@ -58,7 +58,7 @@ namespace RalleNix.Data
             for (int i = 0; i < nodes.Count; ++i)
             {
               System.Xml.XmlNode n = nodes[i];
-              if (attribute(n, "lang").Equals("fr"))
+              if (attribute(n, "lang").Equals(lang))
               {
                 activeLocale = lang;
                 LocaleXml = n;
