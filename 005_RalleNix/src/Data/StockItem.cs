@@ -125,10 +125,10 @@ namespace RalleNix.Data
             Open = open;
             Company = cmpy;
             RiCode = ric;
-            // The percent change is taken relative to the trade price plus the absolute change;
-            // for example, trade 105 with change 5 gives 5 / 110 = 0.045. A zero change gives 0 to
+            // The percent change is taken relative to the previous price, the trade price minus the change;
+            // for example, trade 105 with change 5 gives 5 / 100 = 0.05. A zero change gives 0 to
             // avoid dividing by a possible zero.
-            PercentChange = Math.Abs(Change - 0.0) < double.Epsilon ? 0.0 : Change / (Trade + Math.Abs(Change));
+            PercentChange = Math.Abs(Change - 0.0) < double.Epsilon ? 0.0 : Change / (Trade - Change);
         }
 
         /// <summary>
@@ -219,7 +219,7 @@ namespace RalleNix.Data
             Open = Utility.ParseFloat(psBase.ParseToken(dataStream));
             Company = psBase.ParseToken(dataStream);
             RiCode = psBase.ParseToken(dataStream);
-            PercentChange = Math.Abs(Change - 0.0) < double.Epsilon ? 0.0 : Change / (Trade + Math.Abs(Change));
+            PercentChange = Math.Abs(Change - 0.0) < double.Epsilon ? 0.0 : Change / (Trade - Change);
 
             // A zero trade with no date means the server had no quote, so the item is marked
             // invalid with -1.
@@ -285,7 +285,7 @@ namespace RalleNix.Data
                 // Ignore the error here
             }
             // PercentChange is not stored, so it is recomputed after loading.
-            PercentChange = Math.Abs(Change - 0.0) < double.Epsilon ? 0.0 : Change / (Trade + Math.Abs(Change));
+            PercentChange = Math.Abs(Change - 0.0) < double.Epsilon ? 0.0 : Change / (Trade - Change);
             return true;
         }
 
