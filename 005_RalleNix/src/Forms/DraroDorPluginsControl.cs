@@ -117,14 +117,14 @@ namespace RalleNix.Forms
 		#region Private Functions
 		/// <summary>
 		/// Returns the alias's position in ChannelOrder, or the "Hide" index when absent. If
-		/// ChannelOrder has more than nine entries, a match past the grid slots returns an index
-		/// beyond the array.
+		/// ChannelOrder has more than nine entries, a match past the grid slots also returns the
+		/// "Hide" index.
 		/// </summary>
 		private int DraroDorLocation(string desc)
 		{
 			// parse list of locations
 			string[] sList = ExpressSettings.ChannelOrder.Split(new char[]{','});
-			for (int i = 0; i <= sList.GetUpperBound(0); ++i)
+			for (int i = 0; i <= sList.GetUpperBound(0) && i < GridLocations.GetUpperBound(0); ++i)
 			{
 				if (sList[i].Equals(desc))
 					return i;
