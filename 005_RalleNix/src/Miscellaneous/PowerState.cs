@@ -148,8 +148,13 @@ namespace RalleNix.Miscellaneous
             // leaves its loop. Abort is a fallback if it has not finished yet.
             EventModify(hMsgQue, EVENT_SET);
             Thread.Sleep(0);
-            if (t != null)
-                t.Abort();
+            var worker = t;
+            if (worker != null)
+            {
+                worker.Abort();
+                worker.Join();
+            }
+            t = null;
         }
 
         /// <summary>
