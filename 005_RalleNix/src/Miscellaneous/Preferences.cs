@@ -15,12 +15,12 @@ namespace RalleNix.Miscellaneous
         {
             StringBuilder sb = new StringBuilder();
             // Wi-Fi accounts identify by email and Configuration.ID, and others by phone and
-            // device ID. The email and phone values are not URL-encoded.
+            // device ID. The email and phone values are URL-encoded.
             if (ExpressSettings.IsWiFiAccount == true)
             {
                 sb.Append("&wifi=y");
                 sb.Append("&e=");
-                sb.Append(ExpressSettings.EMail);
+                sb.Append(Utility.EncodeURL(ExpressSettings.EMail));
 
                 sb.Append("&sn=");
                 sb.Append(Utility.EncodeURL(Configuration.ID));
@@ -28,7 +28,7 @@ namespace RalleNix.Miscellaneous
             else
             {
 				sb.Append("&phn=");
-                sb.Append(ExpressSettings.Phone);
+                sb.Append(Utility.EncodeURL(ExpressSettings.Phone));
                 sb.Append("&sn=");
                 sb.Append(Utility.EncodeURL(Configuration.GetDeviceID()));
 			}
