@@ -213,12 +213,12 @@ namespace RalleNix.Miscellaneous
                 // waits or runs.
                 req.State = Task.StateEnum.Ready;
                 ready.Add(req);
-            }
-            // When the executor is busy it re-checks the queue before going idle, so the extra
-            // signal is unnecessary.
-            if (Busy == false)
-            {
-                executeEvent.Set();
+                // When the executor is busy it re-checks the queue before going idle, so the extra
+                // signal is unnecessary.
+                if (Busy == false)
+                {
+                    executeEvent.Set();
+                }
             }
         }
 
@@ -235,6 +235,10 @@ namespace RalleNix.Miscellaneous
                     task = ready[0];
                     task.State = Task.StateEnum.Executing;
                     ready.RemoveAt(0);
+                }
+                else
+                {
+                    Busy = false;
                 }
             }
             return task;
@@ -255,6 +259,7 @@ namespace RalleNix.Miscellaneous
                     while ((task = pop_ready_task()) != null)
                     {
                         task.Handle();
+                        processEvent.Set();
                     }
                     // Shutdown is checked only after the queue is empty, so the remaining ready
                     // tasks still run.
@@ -300,7 +305,7 @@ namespace RalleNix.Miscellaneous
                             // are skipped until Handle reschedules them.
                             if (task.State == Task.StateEnum.Waiting)
                             {
-                                if (task.nxtRun < next)
+                                if (task.nxtRun >= DateTime.Now && task.nxtRun < next)
                                 {
                                     next = task.nxtRun;
                                 }
