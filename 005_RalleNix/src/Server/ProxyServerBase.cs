@@ -565,7 +565,7 @@ namespace RalleNix.Server
 					int  bytesToRead = 1024*16;
 					int  bytesRead   = bytesToRead;
 					int  totalBytes  = 0;
-					while (bytesRead == bytesToRead)
+					while (bytesRead > 0)
 					{
 						if (this.IsCancelled())
 							break;
@@ -576,7 +576,13 @@ namespace RalleNix.Server
 						if (bytesRead > 0) 
 						{
 							totalBytes += bytesRead;
-							buffers.Add(this.buffer);
+							byte[] chunk = this.buffer;
+							if (bytesRead < bytesToRead)
+							{
+								chunk = new byte[bytesRead];
+								Array.Copy(this.buffer, chunk, bytesRead);
+							}
+							buffers.Add(chunk);
 						}
 					}
 
@@ -596,9 +602,9 @@ namespace RalleNix.Server
 						int totalBytesRead = 0;
 						foreach (byte[] rbuffer in buffers) 
 						{
-							// Copying stops at totalBytes, so the unused tail of the last chunk is
-							// ignored. Each chunk is assumed to be full except the last.
-							for (int i=0; i<bytesToRead && totalBytesRead<totalBytes; i++)
+							// Copying stops at totalBytes. Each chunk holds exactly the bytes read
+							// into it.
+							for (int i=0; i<rbuffer.Length && totalBytesRead<totalBytes; i++)
 							{
 								this.buffer[totalBytesRead++] = rbuffer[i];
 							}
