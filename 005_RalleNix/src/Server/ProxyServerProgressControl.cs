@@ -415,9 +415,16 @@ namespace RalleNix.Server
                     timer.Dispose();
                 }
 
-                // Completion is always reported on the UI thread, including after an abort or a
-                // disposed-object error.
-                this.Invoke(this.delegateThreadFinished);
+                // Completion is reported on the UI thread, including after an abort or a
+                // disposed-object error, unless the control itself has already been disposed.
+                try
+                {
+                    this.Invoke(this.delegateThreadFinished);
+                }
+                catch (InvalidOperationException ex)
+                {
+                    logger.severe(ex.Message);
+                }
                 Utility.AllowDeviceSleep(true);
                 logger.exiting("ProxyServerProgressControl", "Process");
             }
