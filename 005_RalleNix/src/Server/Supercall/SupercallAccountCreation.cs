@@ -54,9 +54,9 @@ namespace RalleNix.Server.Supercall
 
 
             // Reply tokens are name:=value pairs, and tokens[1] is the value. A token without ":="
-            // gives a one-element array, so indexing [1] throws.
+            // gives a one-element array, so the length is checked before indexing [1].
             string[] tokens = Regex.Split(strToken, ":=");
-            if (tokens[1] == "success")
+            if (tokens.Length > 1 && tokens[1] == "success")
             {
                 List<string> list = new List<string>();
                 string strPreferences = string.Empty;
