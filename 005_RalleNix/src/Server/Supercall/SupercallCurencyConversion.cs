@@ -99,7 +99,7 @@ namespace RalleNix.Server.Supercall
                 int itemCount = Utility.ParseInteger(cols[++iCol]);
                 // Rejecting counts larger than the remaining columns keeps a bad count from
                 // setting a huge Capacity.
-                if (itemCount < 0 || itemCount > cols.Length - iCol)
+                if (itemCount < 0 || itemCount > (cols.Length - 1 - iCol) / 5)
                     return false;
                 TravelSettings.Instance.Currencies.Clear();
                 TravelSettings.Instance.Currencies.Capacity = itemCount;
