@@ -371,7 +371,9 @@ static class Driver
 				List<InStep> items = UpdateAll();
 
 				Assert.True(Has<SupercallMoneyStocks>(items) && Has<SupercallShowbizMovies>(items) && Has<SupercallShowbizBoxOffice>(items));
-				Assert.True(MoneySettings.Instance.Items.Find(s => s.Symbol == "IBM").Trade > 0);
+				// Quotes come back in the order of the symbols asked for, each to its own stock.
+				Assert.Equal("IBM MSFT", string.Join(" ", MoneySettings.Instance.Items.ConvertAll(s => s.Symbol).ToArray()));
+				Assert.True(MoneySettings.Instance.Items.TrueForAll(s => s.Trade > 0));
 				Assert.NotEmpty(ShowbizSettings.Instance.Movies);
 				Assert.NotEmpty(ShowbizSettings.Instance.BoxOfficeItems);
 				// A channel not set to update is left out.

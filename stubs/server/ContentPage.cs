@@ -48,7 +48,7 @@ namespace ContentServer
                 case "WEA_w_wf": Weather(); break;
                 case "WEA_w_ski": Ski(); break;
                 case "STI_s_i": Quotes("indicies-", null); break;
-                case "MON_s_bl": Quotes("symbols-", P(1).Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries)); break;
+                case "MON_s_bl": Quotes("symbols-", P(1).Split(',')); break;
                 case "MOV_m_sl": new Movies(srv, o).Answer(P(1), P(2)); break;
                 default:
                     if (product == "SPO") new Sports(srv, cmd.Substring(7).ToUpper()).Answer(o, P(1), P(2), P(3));

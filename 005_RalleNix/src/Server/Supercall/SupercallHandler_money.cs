@@ -136,7 +136,7 @@ namespace RalleNix.Server.Supercall
 			for (int i = 0; i < nSize; i++)
 			{
 				StockItem item = MoneySettings.Instance.Items[i];
-				if (sbURL.Length > 0)
+				if (i > 0)
 				{
 					sbURL.Append(",");
 				}				
