@@ -99,7 +99,8 @@ namespace RalleNix.Server.Supercall
                     {
                         logger.log(Level.INFO, "Processing supercall item {0}", iss.GetDesc());
 
-                        br = iss.ProcessResponse(this.dataStream, this);
+                        if (!iss.ProcessResponse(this.dataStream, this))
+                            br = false;
 
                         // Skipping to the end tag even after a successful parse keeps the stream
                         // aligned if an item read less than its whole section.
