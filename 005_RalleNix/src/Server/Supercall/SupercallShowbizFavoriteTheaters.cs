@@ -46,9 +46,9 @@ namespace RalleNix.Server.Supercall
       if (Latitude != 0.0 || Longitude != 0.0)
       {
         sbURL.Append("lbs=");
-        sbURL.Append(Latitude);
+        sbURL.Append(Latitude.ToString(System.Globalization.CultureInfo.InvariantCulture));
         sbURL.Append(",");
-        sbURL.Append(Longitude);
+        sbURL.Append(Longitude.ToString(System.Globalization.CultureInfo.InvariantCulture));
         return;
       }
 
