@@ -5,6 +5,7 @@ namespace RalleNix.Server.Supercall
     using RalleNix.Miscellaneous;
     using System;
     using System.Collections.Generic;
+    using System.Globalization;
     using System.IO;
     using System.Text;
 
@@ -44,12 +45,11 @@ namespace RalleNix.Server.Supercall
             if ((Latitude != 0) || (Longitude != 0))
             {
                 sbURL.Append("lbs=");
-                // The doubles are appended with the current culture's formatting, so a culture
-                // that uses a comma as decimal mark would blur the separator between the two
-                // values.
-                sbURL.Append(Latitude);
+                // The doubles are appended with invariant formatting, so the decimal mark cannot
+                // blur the separator between the two values.
+                sbURL.Append(Latitude.ToString(CultureInfo.InvariantCulture));
                 sbURL.Append(",");
-                sbURL.Append(Longitude);
+                sbURL.Append(Longitude.ToString(CultureInfo.InvariantCulture));
                 return;
             }
 
