@@ -34,9 +34,9 @@ namespace RalleNix.Server.Supercall
 
 		protected void ConstructP3( StringBuilder sbURL )
 		{
-			// The byte index wraps after 255, so a list longer than that never ends the loop.
+			// The index runs over every selected team.
 			// Teams are comma joined, e.g. "a,b".
-			for ( byte i = 0; i < SportsSettings.Instance.NCAABSelectedTeamList.Count; i++ )
+			for ( int i = 0; i < SportsSettings.Instance.NCAABSelectedTeamList.Count; i++ )
 			{
 				sbURL.Append( SportsSettings.Instance.NCAABSelectedTeamList[i] );
 				if ( i < SportsSettings.Instance.NCAABSelectedTeamList.Count - 1 )
