@@ -15,6 +15,7 @@ namespace RalleNix.Server.Supercall
         private String Delimiter = "~";
         private String ProductID = "SPO";
         private String FeedID = "bs_scoreboard";
+        private String pendingToken = null;
 
         public SupercallSportsScoreboard() { }
 
@@ -138,9 +139,11 @@ namespace RalleNix.Server.Supercall
                     // The count follows the first "-", e.g. "sports-9" gives 9. A non-numeric or
                     // out-of-range value makes Convert.ToInt16 throw.
                     short totalSportCategories = Convert.ToInt16(token.Substring(offset + 1));
+                    pendingToken = null;
                     for (int catCnt = 0; catCnt < totalSportCategories; catCnt++)
                     {
-                        token = psBase.ParseToken(dataStream);
+                        token = pendingToken ?? psBase.ParseToken(dataStream);
+                        pendingToken = null;
                         // A token that is not a "sport-" header is counted as a category but
                         // skipped, and its body is not read.
                         if (token.IndexOf("sport-") == 0)
@@ -195,6 +198,10 @@ namespace RalleNix.Server.Supercall
                 // No token is read after the future group, so the next sport header is the next
                 // token in the stream.
                 UnpackDays(category, dataStream, psBase, totalDays, ScoreboardItem.DayTypes.FUTURE);
+            }
+            else
+            {
+                pendingToken = token;
             }
         }
 
