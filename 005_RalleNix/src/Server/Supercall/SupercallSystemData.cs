@@ -59,7 +59,7 @@ namespace RalleNix.Server.Supercall
 			//Init parsing.
 			string szTag = this.ParseTag( dataStream );
 			// The closing tag is built from the opening one, so "<X>" gives "</X>".
-			string szTagExpected = szTag.Insert(1, "/");
+			string szTagExpected = szTag.Length > 0 ? szTag.Insert(1, "/") : String.Empty;
 
 			//Continue until the closing tag is read.
 			while( szTag != String.Empty )
