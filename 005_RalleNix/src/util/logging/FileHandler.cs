@@ -26,6 +26,11 @@ namespace RalleNix.util.logging
 		/// </summary>
 		protected static Dictionary<string, TextWriter> writers = new Dictionary<string, TextWriter>();
 
+		/// <summary>
+		/// Number of open handlers using each shared writer, keyed like writers.
+		/// </summary>
+		private static Dictionary<string, int> users = new Dictionary<string, int>();
+
 		#region Constructors
 		protected FileHandler()
 		{}
@@ -65,7 +70,19 @@ namespace RalleNix.util.logging
 		{
 			if(writer != null)
 			{
-				writer.Close();
+				int remaining = 0;
+				if(users.TryGetValue(filename, out remaining))
+				{
+					remaining--;
+					users[filename] = remaining;
+				}
+				if(remaining <= 0)
+				{
+					writer.Close();
+					writers.Remove(filename);
+					users.Remove(filename);
+				}
+				writer = null;
 			}
 		}
 
@@ -84,17 +101,19 @@ namespace RalleNix.util.logging
 			if(writers.ContainsKey(filename))
 			{
 				writer = writers[filename];
+				int current = 0;
+				users.TryGetValue(filename, out current);
+				users[filename] = current + 1;
 				return;
 			}
 				
 			try
 			{
 				//opening file stream for file logging
-				int index = filename.LastIndexOf('\\');
-				// The path must contain a backslash; with none, LastIndexOf gives -1, Substring
-				// throws and the error manager is told instead of a file being opened.
-				string dirName = filename.Substring(0, index);
-				if (!Directory.Exists(dirName))
+				int index = filename.LastIndexOfAny(new char[] { '\\', '/' });
+				// A path with no directory part is opened relative to the working directory.
+				string dirName = index > 0 ? filename.Substring(0, index) : string.Empty;
+				if (dirName.Length > 0 && !Directory.Exists(dirName))
 				{
 					Directory.CreateDirectory(dirName);
 				}
@@ -103,6 +122,7 @@ namespace RalleNix.util.logging
 				// leaves it in the shared table.
 				StreamWriter stream = new StreamWriter(filename, append);
 				writers[filename] = stream;
+				users[filename] = 1;
 				setOutputStream(stream.BaseStream);
 				// Lines stay buffered until flush or close is called.
 				stream.AutoFlush = false;
