@@ -9,8 +9,8 @@ namespace RalleNix.util.logging
     public class UdpHandler : StreamHandler
     {
         /// <summary>
-        /// One UdpClient per address, shared by every handler in the process. The key ignores the
-        /// port, so a later handler for the same address reuses the first one's port.
+        /// One UdpClient per address and port, shared by every handler in the process. The key
+        /// includes the port, so handlers for different ports of one address get separate clients.
         /// </summary>
         protected static Dictionary<string, UdpClient> senders =
             new Dictionary<string, UdpClient>();
@@ -29,17 +29,18 @@ namespace RalleNix.util.logging
 
         protected void prepare ()
         {
-            if (senders.ContainsKey (address) == true)
+            string key = address + ":" + port;
+            if (senders.ContainsKey (key) == true)
             {
-                udpClient = senders[address];
+                udpClient = senders[key];
             }
             else
             {
                 try
                 {
-                    // Binds the local port equal to the remote one. Connect sets the default
+                    // Binds an ephemeral local port. Connect sets the default
                     // remote, so Send needs no endpoint.
-                    udpClient = new UdpClient (port);
+                    udpClient = new UdpClient ();
                     udpClient.Connect (address, port);
                 }
                 catch (Exception ex)
@@ -49,7 +50,7 @@ namespace RalleNix.util.logging
 
                 // Stored even when creation failed. Later sends to that address then fail and are
                 // reported as WRITE_FAILURE.
-                senders[address] = udpClient ;
+                senders[key] = udpClient ;
             }
         }
 
