@@ -84,7 +84,7 @@ namespace RalleNix.util.logging {
         // Event that the log thread sits on and waits until signaled to start processing requests.
         protected static System.Threading.AutoResetEvent publishEvent = null;
 
-        // Event that Stop() sits on to wait for logThread to finish
+        // Event that logThread signals once it has finished
         protected static System.Threading.AutoResetEvent shutdownEvent = null;
 
 
@@ -141,7 +141,7 @@ namespace RalleNix.util.logging {
                 while (true)
                 {
                     // Start() creates the thread and publishEvent.
-                    // Stop() signals the publish event, and waits for shutdownEvent to be signaled.
+                    // Stop() signals the publish event, and waits for the thread to finish.
                     // The thread terminates after signaling shutdown.
                     publishEvent.WaitOne();
 
@@ -185,7 +185,8 @@ namespace RalleNix.util.logging {
                 allHandlers.Clear();
                 
                 // always tell Stop that we are done, this always happens unless we have to Abort()
-                shutdownEvent.Set();
+                if (shutdownEvent != null)
+                    shutdownEvent.Set();
             }
         }
 
@@ -272,7 +273,7 @@ namespace RalleNix.util.logging {
                     publishEvent.Set();
                 
                 // Blocks until the log thread has drained the queue and closed all handlers.
-                shutdownEvent.WaitOne();
+                logThread.Join();
             }
         }
     }
@@ -313,7 +314,7 @@ namespace RalleNix.util.logging {
 			bool okay = true;
 			if (formatter == null) {
 				// A missing formatter is reported and the record is dropped.
-				errmgr.error(string.Empty, new NullFormatterException(), ErrorManager.FORMAT_FAILURE);
+				reportError(string.Empty, new NullFormatterException(), ErrorManager.FORMAT_FAILURE);
 				okay = false;
 			}
 
@@ -381,15 +382,15 @@ namespace RalleNix.util.logging {
             catch (RalleNix.util.logging.FormatFailedException fEx)
             {
                 // msg is still empty here, because format threw before assigning it.
-                errmgr.error(msg, fEx, RalleNix.util.logging.ErrorManager.FORMAT_FAILURE);
+                reportError(msg, fEx, RalleNix.util.logging.ErrorManager.FORMAT_FAILURE);
             }
             catch (RalleNix.util.logging.NullStreamException nEx)
             {
-                errmgr.error(msg, nEx, RalleNix.util.logging.ErrorManager.WRITE_FAILURE);
+                reportError(msg, nEx, RalleNix.util.logging.ErrorManager.WRITE_FAILURE);
             }
             catch (Exception fenbeNix)
             {
-                errmgr.error(msg, fenbeNix, RalleNix.util.logging.ErrorManager.WRITE_FAILURE);
+                reportError(msg, fenbeNix, RalleNix.util.logging.ErrorManager.WRITE_FAILURE);
             }
 		}
 	}
