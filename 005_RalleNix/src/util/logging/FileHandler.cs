@@ -161,15 +161,15 @@ namespace RalleNix.util.logging
 			}
 			catch(FormatFailedException _fe)
 			{
-				errmgr.error(msg, _fe, ErrorManager.FORMAT_FAILURE);
+				reportError(msg, _fe, ErrorManager.FORMAT_FAILURE);
 			}
 			catch(NullWriterException _writeException)
 			{
-				errmgr.error(msg, _writeException, ErrorManager.WRITE_FAILURE);
+				reportError(msg, _writeException, ErrorManager.WRITE_FAILURE);
 			}
 			catch(Exception _e)
 			{
-				errmgr.error(msg, _e, ErrorManager.WRITE_FAILURE);
+				reportError(msg, _e, ErrorManager.WRITE_FAILURE);
 			}
 		}
 	}

@@ -40,11 +40,11 @@ namespace RalleNix.util.logging
             {
                 // When format throws, output is still empty, so the error is reported with an
                 // empty message.
-                errmgr.error (output, format, ErrorManager.FORMAT_FAILURE);
+                reportError (output, format, ErrorManager.FORMAT_FAILURE);
             }
             catch (System.Exception ex)
             {
-                errmgr.error (output, ex, ErrorManager.WRITE_FAILURE);
+                reportError (output, ex, ErrorManager.WRITE_FAILURE);
             }
 
         }

@@ -79,11 +79,11 @@ namespace RalleNix.util.logging
             }
             catch (FormatFailedException format)
             {
-                errmgr.error (output, format, ErrorManager.FORMAT_FAILURE);
+                reportError (output, format, ErrorManager.FORMAT_FAILURE);
             }
             catch (System.Exception ex)
             {
-                errmgr.error (output, ex, ErrorManager.WRITE_FAILURE);
+                reportError (output, ex, ErrorManager.WRITE_FAILURE);
             }
 
         }
