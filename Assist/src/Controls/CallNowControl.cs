@@ -152,8 +152,7 @@ namespace Assist.Controls
 			// Draw the text.
 			if( Lines.Count > 0 )
 			{
-				Rectangle dummy = ClientRectangle;
-				Rectangle rect = new Rectangle(dummy.Left+2,layout.Y,base.ClientRectangle.Width-4,0);
+				Rectangle rect = new Rectangle(ClientRectangle.Left+2,layout.Y,base.ClientRectangle.Width-4,0);
 				StringFormat strFormat = new StringFormat();
 
 				strFormat.Alignment = StringAlignment.Near;

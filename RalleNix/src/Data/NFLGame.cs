@@ -280,9 +280,9 @@ namespace RalleNix.Data
 
             string quaterbackCounter = psBase.ParseToken(dataStream);
 
-            int sizeofQuaterbackCounter = Utility.ParseInteger(quaterbackCounter.Substring(quaterbackCounter.LastIndexOf("-") + 1));
+            int listCount = Utility.ParseInteger(quaterbackCounter.Substring(quaterbackCounter.LastIndexOf("-") + 1));
 
-            for (int quaterbackLooper = 0; quaterbackLooper < sizeofQuaterbackCounter; quaterbackLooper++)
+            for (int quaterbackLooper = 0; quaterbackLooper < listCount; quaterbackLooper++)
             {
                 NFLQuarterbackStats quatertemp = new NFLQuarterbackStats(dataStream, psBase);
 
@@ -293,9 +293,9 @@ namespace RalleNix.Data
 
             // This variable is reused as the count for the punter, receiver, returner and rusher
             // lists in turn. Each list overwrites it before its own loop starts.
-            sizeofQuaterbackCounter = Utility.ParseInteger(punterCounter.Substring(punterCounter.LastIndexOf("-") + 1));
+            listCount = Utility.ParseInteger(punterCounter.Substring(punterCounter.LastIndexOf("-") + 1));
 
-            for (int punterLoop = 0; punterLoop < sizeofQuaterbackCounter; punterLoop++)
+            for (int punterLoop = 0; punterLoop < listCount; punterLoop++)
             {
                 NFLPunterStats punter = new NFLPunterStats(dataStream, psBase);
 
@@ -304,9 +304,9 @@ namespace RalleNix.Data
 
             string recieverCounter = psBase.ParseToken(dataStream);
 
-            sizeofQuaterbackCounter = Utility.ParseInteger(recieverCounter.Substring(recieverCounter.LastIndexOf("-") + 1));
+            listCount = Utility.ParseInteger(recieverCounter.Substring(recieverCounter.LastIndexOf("-") + 1));
 
-            for (int recieverLoop = 0; recieverLoop < sizeofQuaterbackCounter; recieverLoop++)
+            for (int recieverLoop = 0; recieverLoop < listCount; recieverLoop++)
             {
                 NFLReceiverStats reciever = new NFLReceiverStats(dataStream, psBase);
 
@@ -315,9 +315,9 @@ namespace RalleNix.Data
 
             string returnerCounter = psBase.ParseToken(dataStream);
 
-            sizeofQuaterbackCounter = Utility.ParseInteger(returnerCounter.Substring(returnerCounter.LastIndexOf("-") + 1));
+            listCount = Utility.ParseInteger(returnerCounter.Substring(returnerCounter.LastIndexOf("-") + 1));
 
-            for (int returnerLoop = 0; returnerLoop < sizeofQuaterbackCounter; returnerLoop++)
+            for (int returnerLoop = 0; returnerLoop < listCount; returnerLoop++)
             {
                 NFLReturnerStats returner = new NFLReturnerStats(dataStream, psBase);
 
@@ -327,9 +327,9 @@ namespace RalleNix.Data
 
             string rusherCounter = psBase.ParseToken(dataStream);
 
-            sizeofQuaterbackCounter = Utility.ParseInteger(rusherCounter.Substring(rusherCounter.LastIndexOf("-") + 1));
+            listCount = Utility.ParseInteger(rusherCounter.Substring(rusherCounter.LastIndexOf("-") + 1));
 
-            for (int rusherLoop = 0; rusherLoop < sizeofQuaterbackCounter; rusherLoop++)
+            for (int rusherLoop = 0; rusherLoop < listCount; rusherLoop++)
             {
                 NFLRusherStats rusher = new NFLRusherStats(dataStream, psBase);
                 RusherStats.Add(rusher);

@@ -280,9 +280,9 @@ namespace RalleNix.Data
 		{
 			if(NewsSettings.Instance.ShareFull && this.Summary)
 			{
-				NewsProxyServer	enhancement	= new NewsProxyServer();
-				enhancement.FullStoryItem	= this;
-				enhancement.Process();
+				NewsProxyServer	fullStory	= new NewsProxyServer();
+				fullStory.FullStoryItem	= this;
+				fullStory.Process();
 			}
 
 			System.Text.StringBuilder	builder	= new System.Text.StringBuilder();

@@ -244,32 +244,32 @@ namespace RalleNix.Data
             item.CategoryTitle = title;
             // The icon name comes from the lower-cased ID unless a mapping below applies. For
             // example, "INTL" uses "world" and "SCIENCE" uses "science".
-            string icavSuffix = id.ToLower();
+            string iconSuffix = id.ToLower();
             switch (id)
             {
                 case "CPNEWS-CA-EN":
                 case "CANEWS-CA-FR":
-                    icavSuffix = "canadianpress";
+                    iconSuffix = "canadianpress";
                     break;
                 case "TOP-CA-FR":
-                    icavSuffix = "top";
+                    iconSuffix = "top";
                     break;
                 case "WORLD-CA-FR":
                 case "INTL":
-                    icavSuffix = "world";
+                    iconSuffix = "world";
                     break;
                 case "STRANGE-CA-FR":
-                    icavSuffix = "strange";
+                    iconSuffix = "strange";
                     break;
                 case "HEALTH-CA-FR":
-                    icavSuffix = "health";
+                    iconSuffix = "health";
                     break;
                 case "REDNEWS":
-                    icavSuffix = "red";
+                    iconSuffix = "red";
                     break;
             }
-            item.LargeIconName = string.Format("ExpressResources.News.{0}_large.png" ,icavSuffix);
-            item.SmallIconName = string.Format("ExpressResources.News.{0}_small.png",icavSuffix);
+            item.LargeIconName = string.Format("ExpressResources.News.{0}_large.png" ,iconSuffix);
+            item.SmallIconName = string.Format("ExpressResources.News.{0}_small.png",iconSuffix);
             Items.Add(item);
             return item;
         }

@@ -191,31 +191,29 @@ namespace RalleNix.Forms
 
         private void CatalogForm_Load(object sender, EventArgs e)
         {
-            string riffraff = this.Text;
-
-            List<CatalogCategory> catcats = null;
+            List<CatalogCategory> catalogCategories = null;
 
             switch (this.EntryType)
             {
                 case ViewTypes.Tile1:
-                    catcats = CatalogSettings.Instance.GetTile1Categories();
+                    catalogCategories = CatalogSettings.Instance.GetTile1Categories();
                     CategoryTitle = "Extras - GAMES";
                     break;
                 case ViewTypes.Tile2:
-                    catcats = CatalogSettings.Instance.GetTile2Categories();
+                    catalogCategories = CatalogSettings.Instance.GetTile2Categories();
                     CategoryTitle = "Extras - RINGTONES";
                     break;
                 case ViewTypes.Tile3:
-                    catcats = CatalogSettings.Instance.GetTile3Categories();
+                    catalogCategories = CatalogSettings.Instance.GetTile3Categories();
                     CategoryTitle = "Extras - MORE";
                     break;
             }
 
-            if (catcats != null)
+            if (catalogCategories != null)
             {
-                for (int i = 0; i < catcats.Count; i++)
+                for (int i = 0; i < catalogCategories.Count; i++)
                 {
-                    catalogCategoryHandler.AddItem(catcats[i]);
+                    catalogCategoryHandler.AddItem(catalogCategories[i]);
                 }
 
                 // An empty catalog means nothing has been downloaded yet, so an update is started
@@ -557,27 +555,27 @@ namespace RalleNix.Forms
         {
             if (rlCategories.Visible)
             {
-                List<CatalogCategory> catcats = null;
+                List<CatalogCategory> catalogCategories = null;
 
                 switch (this.ViewType)
                 {
                     case ViewTypes.Tile1:
-                        catcats = CatalogSettings.Instance.GetTile1Categories();
+                        catalogCategories = CatalogSettings.Instance.GetTile1Categories();
                         break;
                     case ViewTypes.Tile2:
-                        catcats = CatalogSettings.Instance.GetTile2Categories();
+                        catalogCategories = CatalogSettings.Instance.GetTile2Categories();
                         break;
                     case ViewTypes.Tile3:
-                        catcats = CatalogSettings.Instance.GetTile3Categories();
+                        catalogCategories = CatalogSettings.Instance.GetTile3Categories();
                         break;
                 }
 
-                if (catcats != null)
+                if (catalogCategories != null)
                 {
                     catalogCategoryHandler.Clear();
-                    for (int i = 0; i < catcats.Count; i++)
+                    for (int i = 0; i < catalogCategories.Count; i++)
                     {
-                        catalogCategoryHandler.AddItem(catcats[i]);
+                        catalogCategoryHandler.AddItem(catalogCategories[i]);
                     }
                 }
                 rlCategories.Invalidate();

@@ -138,7 +138,7 @@ namespace RalleNix.Handler_Support
 				
 			// The wrap width leaves room for the scroll bar when there is one, a 5-pixel gap, and
 			// the icon width subtracted below.
-			int bounceWidth = RenderedList.Width - (RenderedList.SupportScrolling ? Constants.CXVSCROLL : 0) - Configuration.ScaleX(5);
+			int wrapWidth = RenderedList.Width - (RenderedList.SupportScrolling ? Constants.CXVSCROLL : 0) - Configuration.ScaleX(5);
 
 			ShowAd();
 
@@ -146,7 +146,7 @@ namespace RalleNix.Handler_Support
 			if (imgCategory != null)
 			{
 				minHeight = imgCategory.Height + Configuration.ScaleY(2);
-				bounceWidth -= imgCategory.Width;
+				wrapWidth -= imgCategory.Width;
 			}
 
 			for (int k = 0; k < _Items.Count; ++k)
@@ -158,14 +158,14 @@ namespace RalleNix.Handler_Support
 				int height = 0;
 				if (newsItem.ReadStory)
 				{
-					int lines = Utility.CalcLinesRequiredForString(g, Constants.FontNormal, sTitle, bounceWidth);
+					int lines = Utility.CalcLinesRequiredForString(g, Constants.FontNormal, sTitle, wrapWidth);
 					// Read stories use the normal font and unread ones bold, and OnDrawItem must
 					// use the same choice or the rows will not fit.
 					height = Constants.FontNormalHeight * lines;
 				}
 				else
 				{
-					int lines = Utility.CalcLinesRequiredForString(g, Constants.FontBold, sTitle, bounceWidth);
+					int lines = Utility.CalcLinesRequiredForString(g, Constants.FontBold, sTitle, wrapWidth);
 					height = Constants.FontBoldHeight * lines;
 				}
 

@@ -1562,21 +1562,21 @@ namespace RalleNix.Miscellaneous
 		public static int WrapStringWithUrls(Graphics g, String str, Rectangle rc, Font font, Brush brush, Font fontUrl, Brush brushUrl, ref List<UrlInfo> Urls)
 		{
 			char [] chrSeparators = new char[] {' ', '\r', '\n'};
-            int indexUrlBegineeded = 0;
-            int indexUrlBege = str.IndexOf("http://", 0);
-            while (indexUrlBege >= 0)
+            int textStart = 0;
+            int urlStart = str.IndexOf("http://", 0);
+            while (urlStart >= 0)
             {
-                String notRelated = str.Substring(indexUrlBegineeded, indexUrlBege - indexUrlBegineeded);
+                String notRelated = str.Substring(textStart, urlStart - textStart);
                 // WrapString is called with a height multiplier of 1, so each segment ends one row
                 // lower. The text before and after a link therefore lands on separate rows.
                 rc.Y = Utility.WrapString(g, notRelated, rc, font, brush, 1, 5);
-                int urlEnded = str.IndexOfAny(chrSeparators, indexUrlBege);
+                int urlEnded = str.IndexOfAny(chrSeparators, urlStart);
                 if (urlEnded < 0)
                 {
                     urlEnded = str.Length;
                 }
                 UrlInfo infoUrl = new UrlInfo();
-                infoUrl.Url = str.Substring(indexUrlBege, urlEnded - indexUrlBege);
+                infoUrl.Url = str.Substring(urlStart, urlEnded - urlStart);
                 infoUrl.rc = new Rectangle(rc.X, rc.Y, rc.Width, 0);
                 rc.Y = WrapString(g, infoUrl.Url, rc, fontUrl, brushUrl, 1, 5);
                 // The link's rectangle spans the full width, and its height is the vertical
@@ -1585,19 +1585,19 @@ namespace RalleNix.Miscellaneous
                 Urls.Add(infoUrl);
                 // The +1 skips the separator that ended the link. If the link ran to the end of
                 // the string, the index passes Length and the search stops.
-                indexUrlBegineeded = urlEnded + 1;
-                if (indexUrlBegineeded < str.Length)
+                textStart = urlEnded + 1;
+                if (textStart < str.Length)
                 {
-                    indexUrlBege = str.IndexOf("http://", indexUrlBegineeded);
+                    urlStart = str.IndexOf("http://", textStart);
                 }
                 else
                 {
-                    indexUrlBege = -1;
+                    urlStart = -1;
                 }
             }
-            if (indexUrlBegineeded < str.Length)
+            if (textStart < str.Length)
             {
-                rc.Y = WrapString(g, str.Substring(indexUrlBegineeded), rc, font, brush, 1, 5);
+                rc.Y = WrapString(g, str.Substring(textStart), rc, font, brush, 1, 5);
             }
 			return rc.Y;
 		}

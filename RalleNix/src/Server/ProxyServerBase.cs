@@ -404,12 +404,12 @@ namespace RalleNix.Server
 
 			if (needsDaily)
 			{
-				bool doit = PerformDailyUpdate(needsMonthly);
+				bool dailyUpdated = PerformDailyUpdate(needsMonthly);
 				// Daily timestamps are saved even if the update failed. The other settings are
 				// saved only on success.
 				ExpressSettings.SaveToCache();
 
-				if (doit)
+				if (dailyUpdated)
 				{
 					AlertSettings.SaveToCache();
 					PremiumSettings.SaveToCache();

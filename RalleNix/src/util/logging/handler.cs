@@ -388,9 +388,9 @@ namespace RalleNix.util.logging {
             {
                 reportError(msg, nEx, RalleNix.util.logging.ErrorManager.WRITE_FAILURE);
             }
-            catch (Exception fenbeNix)
+            catch (Exception ex)
             {
-                reportError(msg, fenbeNix, RalleNix.util.logging.ErrorManager.WRITE_FAILURE);
+                reportError(msg, ex, RalleNix.util.logging.ErrorManager.WRITE_FAILURE);
             }
 		}
 	}
