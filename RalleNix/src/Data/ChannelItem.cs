@@ -8,7 +8,6 @@ using RalleNix.Interfaces;
 using RalleNix.Server;
 using RalleNix.Forms;
 using RalleNix.util.logging;
-using ppdGlobals = RalleNix.Miscellaneous.Constants;
 
 namespace RalleNix.Data
 {

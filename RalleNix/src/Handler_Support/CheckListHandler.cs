@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using RalleNix.util.logging;
 using RalleNix.Miscellaneous;
 using System.Drawing;
-using ImageLoader = RalleNix.Miscellaneous.Utility;
 
 namespace RalleNix.Handler_Support
 {
@@ -31,8 +30,8 @@ namespace RalleNix.Handler_Support
 
         public CheckListHandler()
         {
-            imgCheckOn = ImageLoader.LoadImage("ExpressResources.Shared.check_on.png");
-            imgCheckOff = ImageLoader.LoadImage("ExpressResources.Shared.check_off.png");
+            imgCheckOn = Utility.LoadImage("ExpressResources.Shared.check_on.png");
+            imgCheckOff = Utility.LoadImage("ExpressResources.Shared.check_off.png");
         }
 
         public const int ItemHeightDefault = 20;

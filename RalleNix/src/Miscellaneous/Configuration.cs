@@ -38,7 +38,7 @@ namespace RalleNix.Miscellaneous
         private static extern int SmsGetPhoneNumber(byte[] psmsaAddress);
 
         [DllImport("naihelper.dll")]
-        protected static extern void GetESN(StringBuilder nai, int size);
+        protected static extern void GetESN(StringBuilder esn, int size);
 
         [DllImport("NAIHelper.dll", SetLastError = true)]
         public static extern void InitializeNAI();
