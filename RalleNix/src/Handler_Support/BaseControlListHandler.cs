@@ -177,7 +177,7 @@ namespace RalleNix.Handler_Support
         /// </summary>
         public void RecalcMaxStringWidth(Graphics g)
         {
-            int nCount = (int) _Items.Count;
+            int nCount = _Items.Count;
             for (int i = 0; i < nCount; i++)
             {
                 ControlItem control = this._Items[i] as ControlItem;

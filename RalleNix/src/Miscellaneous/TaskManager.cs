@@ -337,7 +337,7 @@ namespace RalleNix.Miscellaneous
                         }
                         // AddTask signals this event, which cuts the wait short when a new task
                         // arrives.
-                        processEvent.WaitOne((int)msParm, false);
+                        processEvent.WaitOne(msParm, false);
                     }
                 }
             }

@@ -216,7 +216,7 @@ namespace RalleNix.Server
                 System.Drawing.SizeF numSize = g.MeasureString(labelConnecting.Text, labelConnecting.Font);
                 // The strip is a third taller than one line of text plus a scaled margin; for
                 // example a 15 px text height gives 20 + ScaleY(4).
-                int height = (int)((float)numSize.Height * 4.0f / 3.0f) + Configuration.ScaleY(4);
+                int height = (int)(numSize.Height * 4.0f / 3.0f) + Configuration.ScaleY(4);
                 this.Size = new System.Drawing.Size(this.Size.Width, height);
                 labelConnecting.Size = new System.Drawing.Size((int)numSize.Width, (int)numSize.Height);
                 labelConnecting.Location = new System.Drawing.Point(labelConnecting.Location.X,

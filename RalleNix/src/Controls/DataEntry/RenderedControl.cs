@@ -115,7 +115,7 @@ namespace RalleNix.Controls.DataEntry
                 return;
             for (int i = 0; i < ArrItems.Count; i++)
             {
-                RenderedFormItem rfi = (RenderedFormItem)ArrItems[i];
+                RenderedFormItem rfi = ArrItems[i];
                 if (rfi.Type == RenderedBase.RenderedType.typeField)
                 {
                     RenderedField rf = rfi.Item as RenderedField;
@@ -131,7 +131,7 @@ namespace RalleNix.Controls.DataEntry
         {
             for (int i = 0; i < ArrItems.Count; i++)
             {
-                RenderedFormItem rfi = (RenderedFormItem)ArrItems[i];
+                RenderedFormItem rfi = ArrItems[i];
                 if (rfi.Type == RenderedBase.RenderedType.typeField)
                 {
                     RenderedField rf = rfi.Item as RenderedField;
@@ -517,7 +517,7 @@ namespace RalleNix.Controls.DataEntry
             // First determine the longest string length
             for (int i = 0; i < ArrItems.Count; i++)
             {
-                RenderedFormItem fi = (RenderedFormItem)ArrItems[i];
+                RenderedFormItem fi = ArrItems[i];
                 if (fi == null)
                     break;
 
@@ -532,7 +532,7 @@ namespace RalleNix.Controls.DataEntry
                 if (hasLabel)
                 {
                     RenderedField field = (RenderedField)fi.Item;
-                    SizeF szf = (SizeF)g.MeasureString(field.StrFieldLabel, Constants.FontBold);
+                    SizeF szf = g.MeasureString(field.StrFieldLabel, Constants.FontBold);
                     if ((int)szf.Width > width)
                         width = (int)szf.Width;
                 }
@@ -558,7 +558,7 @@ namespace RalleNix.Controls.DataEntry
 
             for (int i = 0; i < ArrItems.Count; i++)
             {
-                RenderedFormItem fi = (RenderedFormItem)ArrItems[i];
+                RenderedFormItem fi = ArrItems[i];
                 if (fi != null && !fi.Item.Hidden)
                 {
                     height += fi.Item.Height + Configuration.ScaleY(2);
@@ -576,7 +576,7 @@ namespace RalleNix.Controls.DataEntry
             int height = 0;
             for (int i = start; i < ArrItems.Count; i++)
             {
-                RenderedFormItem fi = (RenderedFormItem)ArrItems[i];
+                RenderedFormItem fi = ArrItems[i];
                 if (fi == null)
                     break;
 
@@ -603,7 +603,7 @@ namespace RalleNix.Controls.DataEntry
             int ndx = button.Index;
             for (int i = 0; i < ArrItems.Count; i++)
             {
-                RenderedFormItem fi = (RenderedFormItem)ArrItems[i];
+                RenderedFormItem fi = ArrItems[i];
                 if (fi == null)
                     return;
 
@@ -657,7 +657,7 @@ namespace RalleNix.Controls.DataEntry
             int pivot = rcItem.X;
             for (int i = 0; i < ArrItems.Count; i++)
             {
-                RenderedFormItem fi = (RenderedFormItem)ArrItems[i];
+                RenderedFormItem fi = ArrItems[i];
                 if (fi == null)
                     break;
 
@@ -728,7 +728,7 @@ namespace RalleNix.Controls.DataEntry
                 StringFormat strFormat = null;
                 if (FooterFormat != null)
                 {
-                    strFormat = (StringFormat)FooterFormat;
+                    strFormat = FooterFormat;
                 }
                 else
                 {
@@ -754,7 +754,7 @@ namespace RalleNix.Controls.DataEntry
             int numFields = 0;
             for (int i = 0; i < ArrItems.Count; i++)
             {
-                RenderedFormItem fi = (RenderedFormItem)ArrItems[i];
+                RenderedFormItem fi = ArrItems[i];
                 if (fi == null)
                     break;
 
@@ -774,7 +774,7 @@ namespace RalleNix.Controls.DataEntry
 
             for (int i = 0; i < ArrItems.Count; i++)
             {
-                RenderedFormItem fi = (RenderedFormItem)ArrItems[i];
+                RenderedFormItem fi = ArrItems[i];
 
                 if (!fi.Item.Hidden && fi.CanReceiveFocus)
                 {
@@ -804,7 +804,7 @@ namespace RalleNix.Controls.DataEntry
                 int start = GetItemIndex(SelectedNdx) + 1;
                 for (; start < ArrItems.Count; start++)
                 {
-                    RenderedFormItem item = (RenderedFormItem)ArrItems[start];
+                    RenderedFormItem item = ArrItems[start];
 
                     if (item == null)
                         break;
@@ -846,7 +846,7 @@ namespace RalleNix.Controls.DataEntry
                 int start = GetItemIndex(SelectedNdx) - 1;
                 for (; start >= 0; start--)
                 {
-                    RenderedFormItem item = (RenderedFormItem)ArrItems[start];
+                    RenderedFormItem item = ArrItems[start];
 
                     if (item == null)
                         break;
@@ -886,7 +886,7 @@ namespace RalleNix.Controls.DataEntry
             // Look for the hit test in the list of items
             for (int i = 0; i < ArrItems.Count; i++)
             {
-                RenderedFormItem fi = (RenderedFormItem)ArrItems[i];
+                RenderedFormItem fi = ArrItems[i];
                 if (fi == null)
                     break;
 
@@ -912,7 +912,7 @@ namespace RalleNix.Controls.DataEntry
             int ndx = -1;
             for (int i = 0; i < ArrItems.Count; i++)
             {
-                RenderedFormItem fi = (RenderedFormItem)ArrItems[i];
+                RenderedFormItem fi = ArrItems[i];
                 if (fi == null)
                     break;
 
@@ -1086,7 +1086,7 @@ namespace RalleNix.Controls.DataEntry
                 RenderedBase item = GetSelectedItem();
                 if (item != null)
                 {
-                    Rectangle rcItem = (Rectangle)item.GetItemRect();
+                    Rectangle rcItem = item.GetItemRect();
                     int posy = rcItem.Y - AutoScrollPosition.Y;
                     int scrollPt = posy - ClientRectangle.Height + item.Height + Configuration.ScaleY(8);
 
@@ -1101,7 +1101,7 @@ namespace RalleNix.Controls.DataEntry
                 RenderedBase item = GetSelectedItem();
                 if (item != null)
                 {
-                    Rectangle rcItem = (Rectangle)item.GetItemRect();
+                    Rectangle rcItem = item.GetItemRect();
                     int posy = rcItem.Y - AutoScrollPosition.Y;
                     int scrollPt = posy - Configuration.ScaleY(8);
 

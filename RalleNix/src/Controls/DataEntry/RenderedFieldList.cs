@@ -626,7 +626,7 @@ namespace RalleNix.Controls.DataEntry
 			{
 				//Update the value but only if it is NOT the indicator for
 				//empty history.
-				string szValue = (string) this.HistoricalItems[e.SelectedIndex];
+				string szValue = this.HistoricalItems[e.SelectedIndex];
 				// An index at or beyond HistoricalItems.Count is one of the extra menu items.
 				// Those never change the value and are only reported through the event.
 				if ( !szValue.Equals( SharedStrings.NoHistory ) )

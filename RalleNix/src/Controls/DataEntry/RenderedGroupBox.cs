@@ -50,9 +50,9 @@ namespace RalleNix.Controls.DataEntry
         /// </summary>
         private Color UnRGB(int color)
         {
-            return Color.FromArgb(((int)color & 0xff),
-                       ((int)(color >> 8) & 0xff),
-                       ((int)(color >> 16) & 0xff));
+            return Color.FromArgb((color & 0xff),
+                       ((color >> 8) & 0xff),
+                       ((color >> 16) & 0xff));
         }
 
         public RenderedGroupBox(string name, string grpName, StringAlignment align, bool drawBorder)
@@ -120,7 +120,7 @@ namespace RalleNix.Controls.DataEntry
                 // white. The old objects are restored before deletion, because deleting a GDI
                 // object while it is selected leaks it.
                 IntPtr hbrushold = CreateSolidBrush(this.RGB(Color.White));
-                IntPtr holdPen = SelectObject((IntPtr)screenHDC, hbrushold);
+                IntPtr holdPen = SelectObject(screenHDC, hbrushold);
                 IntPtr newPen1 = CreatePen(PS_SOLID, 1, this.RGB(Color.Black));
                 IntPtr pen = SelectObject(screenHDC, newPen1);
                 RoundRect(screenHDC, x, y, x2, y2, m_nMargin, m_nMargin);

@@ -56,7 +56,7 @@ namespace RalleNix.Server.Supercall {
 		}
 
 		public void ConstructURL(int id, System.Text.StringBuilder sbURL) {
-			SupercallProxyServer.AccountMgmtURLElement(id, GetCommand(), 1, (StringBuilder) sbURL);
+			SupercallProxyServer.AccountMgmtURLElement(id, GetCommand(), 1, sbURL);
 			ConstructP1(sbURL);
 		}
 

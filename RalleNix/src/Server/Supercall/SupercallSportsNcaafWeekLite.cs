@@ -23,7 +23,7 @@ namespace RalleNix.Server.Supercall
 			// A short index covers at most 32767 conferences.
 			for ( short i = 0; i < Data.SportsSettings.Instance.NCAAFSelectedConferenceList.Count; i++ )
 			{
-				string conference = (string)Data.SportsSettings.Instance.NCAAFSelectedConferenceList[i];
+				string conference = Data.SportsSettings.Instance.NCAAFSelectedConferenceList[i];
 				sbConferences.Append( conference );
 				if ( i < Data.SportsSettings.Instance.NCAAFSelectedConferenceList.Count - 1 )
 					sbConferences.Append( "," );

@@ -23,7 +23,7 @@ namespace RalleNix.Server.Supercall
 			// A short index covers at most 32767 conferences.
 			for ( short i = 0; i < Data.SportsSettings.Instance.NCAAWSelectedConferenceList.Count; i++ )
 			{
-				string conference = (string)Data.SportsSettings.Instance.NCAAWSelectedConferenceList[i];
+				string conference = Data.SportsSettings.Instance.NCAAWSelectedConferenceList[i];
 				sbConferences.Append( conference );
 				if ( i < Data.SportsSettings.Instance.NCAAWSelectedConferenceList.Count - 1 )
 					sbConferences.Append( "," );

@@ -165,7 +165,7 @@ namespace RalleNix.util.logging
 
             for (int i = 0; i < handlers.Count; i++)
             {
-                h[i] = (Handler)handlers[i];
+                h[i] = handlers[i];
             }
 
             return h;
@@ -370,7 +370,7 @@ namespace RalleNix.util.logging
 
             for (int i = 0; i < handlers.Count; i++)
             {
-                ((Handler)handlers[i]).publish(log);
+                handlers[i].publish(log);
             }
         }
 
