@@ -220,8 +220,7 @@ namespace RalleNix.Data
         {
             Team team = obj as Team;
             
-            int r = _TeamID.CompareTo(team._TeamID);
-            return r;
+            return _TeamID.CompareTo(team._TeamID);
         }
 
         #endregion

@@ -90,9 +90,7 @@ namespace RalleNix.Data
 		{
 			get
 			{
-				Image image = ImageCache.GetImage( Number );
-
-				return image;
+				return ImageCache.GetImage( Number );
 			}
 		}
 

@@ -32,7 +32,7 @@ namespace RalleNix.Forms
 
         #region AutoUpdate Members
         private ExpressSettings.AutoUpdateTypes AutoUpdateType = ExpressSettings.AutoUpdateType;
-        private AutoUpdateCustom[] CustomAutoUpdates = new AutoUpdateCustom[7];
+        private AutoUpdateCustom[] CustomAutoUpdates = new AutoUpdateCustom[ExpressSettings.MAX_UPDATETIMES];
         #endregion
 
         #region ViewTypes enum
@@ -654,7 +654,7 @@ namespace RalleNix.Forms
 
 			// The seven custom schedules are copied field by field into a local array. Edits then
 			// stay local until SaveAutoUpdatesInfo writes them back, and Cancel discards them.
-			for(int a = 0; a < 7; a++)
+			for(int a = 0; a < ExpressSettings.MAX_UPDATETIMES; a++)
 			{
 				CustomAutoUpdates[a] = new AutoUpdateCustom();
 				if(CustomAutoUpdates[a] != null)
@@ -695,7 +695,7 @@ namespace RalleNix.Forms
 			// form.
 			ExpressSettings.BeginTime = ParseTimeToTimeSpan(rfBeginTime.StrFieldValue);
 			
-			for(int a = 0; a < 7; a++) {
+			for(int a = 0; a < ExpressSettings.MAX_UPDATETIMES; a++) {
 				if(CustomAutoUpdates[a] != null)
 				{
 					ExpressSettings.CustomAutoUpdates[a].StartTime = CustomAutoUpdates[a].StartTime;
