@@ -127,12 +127,12 @@ namespace RalleNix.Data
             base.Save(writer);
             writer.Write(NumberofPeriods);
             writer.Write(HomeScoreByPeriod.Count);
-            foreach (short NCAAWBGameTeamStats in HomeScoreByPeriod)
-                writer.Write(NCAAWBGameTeamStats);
+            foreach (short periodScore in HomeScoreByPeriod)
+                writer.Write(periodScore);
 
             writer.Write(AwayScoreByPeriod.Count);
-            foreach (short NCAAWBGameTeamStats in AwayScoreByPeriod)
-                writer.Write(NCAAWBGameTeamStats);
+            foreach (short periodScore in AwayScoreByPeriod)
+                writer.Write(periodScore);
 
 
 
