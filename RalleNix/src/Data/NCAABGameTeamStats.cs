@@ -133,8 +133,8 @@ namespace RalleNix.Data
             // The count is written as an Int32, so Deserialize must read it with ReadInt32 before
             // the player records.
             writer.Write(PlayerStats.Count);
-            foreach (NCAABPlayerStats NCAABPlayerStats in PlayerStats)
-                NCAABPlayerStats.Serialize(writer);
+            foreach (NCAABPlayerStats player in PlayerStats)
+                player.Serialize(writer);
 
 
             return true;

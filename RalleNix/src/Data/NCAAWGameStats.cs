@@ -127,8 +127,8 @@ namespace RalleNix.Data
             writer.Write(MinutesPlayed);
 
             writer.Write(PlayerStats.Count);
-            foreach (NCAAWPlayerStats NCAAWPlayerStats in PlayerStats)
-                NCAAWPlayerStats.Serialize(writer);
+            foreach (NCAAWPlayerStats player in PlayerStats)
+                player.Serialize(writer);
 
            
             return true;
