@@ -201,6 +201,29 @@ namespace Tests
 		}
 
 		[Fact]
+		public void TimePickerStepsTheHourWithTheArrowKeys()
+		{
+			int before = 0, after = 0;
+			Work(DialogResult.OK, "ExpressSettingsForm", (Action<Form>)delegate (Form f)
+			{
+				Tab(f, 1);
+				RenderedControl rc = UI.Get<RenderedControl>(f, "rcAutoUpdates");
+				Pick(rc, UI.Get<RenderedBase>(f, "rfFrequency"), 1);
+				Control picker = Edit(rc, UI.Get<RenderedBase>(f, "rfBeginTime"));
+				before = int.Parse(picker.Text.Substring(0, 2));
+				// A key comes in as the message loop takes it: pre-processing first, then the window.
+				Message down = Message.Create(picker.Handle, 0x100, (IntPtr)Keys.Down, IntPtr.Zero);
+				if (!picker.PreProcessMessage(ref down))
+					UI.Call(picker, "WndProc", down);
+				after = int.Parse(picker.Text.Substring(0, 2));
+				UI.Call(f, "menuCancel_Click", null, EventArgs.Empty);
+			});
+			Helper.ShowFenbenixSettingsForm(null);
+			Check();
+			Assert.Equal(before == 1 ? 12 : before - 1, after);
+		}
+
+		[Fact]
 		public void ChannelPurchaseGoesFromReviewToProcessingAndEndsUnpaid()
 		{
 			PremiumChannels();

@@ -151,6 +151,22 @@ namespace RalleNix.Controls.DataEntry
             }
         }
 
+        /// <summary>
+        /// The arrow keys are input keys, so they reach KeyDown rather than moving the focus.
+        /// </summary>
+        protected override bool IsInputKey(Keys keyData)
+        {
+            switch (keyData)
+            {
+                case Keys.Up:
+                case Keys.Down:
+                case Keys.Left:
+                case Keys.Right:
+                    return true;
+            }
+            return base.IsInputKey(keyData);
+        }
+
         private void DaySelectorControl_KeyDown(object sender, KeyEventArgs e)
         {
             e.Handled = false;

@@ -530,6 +530,22 @@ namespace RalleNix.Controls.DataEntry
             }
         }
 
+        /// <summary>
+        /// The arrow keys are input keys, so they reach KeyDown rather than moving the focus.
+        /// </summary>
+        protected override bool IsInputKey(Keys keyData)
+        {
+            switch (keyData)
+            {
+                case Keys.Up:
+                case Keys.Down:
+                case Keys.Left:
+                case Keys.Right:
+                    return true;
+            }
+            return base.IsInputKey(keyData);
+        }
+
         private void ExpressDateTimePicker_KeyDown(object sender, KeyEventArgs e)
         {
             // Requires at least one part; partNdx selects the part being edited.
