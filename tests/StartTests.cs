@@ -16,9 +16,10 @@ namespace Tests
 	{
 		/// <summary>
 		/// Runs the program through the launcher in a copy of bin/ whose properties.dat points at the
-		/// test's server; gives the forms open after a few seconds, one "type|caption" a line.
+		/// test's server; gives the forms open after a few seconds, one "type|caption" a line. The
+		/// named caches must have been written by the time the program has ended.
 		/// </summary>
-		static string Start(string program)
+		static string Start(string program, params string[] saved)
 		{
 			string dir = Path.Combine(Path.GetTempPath(), "start-" + program + "-" + Guid.NewGuid().ToString("N"));
 			foreach (string path in Directory.GetFiles(Suite.Bin, "*", SearchOption.AllDirectories))
@@ -27,6 +28,8 @@ namespace Tests
 				Directory.CreateDirectory(Path.GetDirectoryName(to));
 				File.Copy(path, to);
 			}
+			foreach (string cache in saved)
+				File.Delete(Path.Combine(dir, "cache", cache + ".data"));
 			File.WriteAllText(Path.Combine(dir, "properties.dat"), "contentserver=http://127.0.0.1:" + Suite.Port + "\n");
 
 			ProcessStartInfo psi = new ProcessStartInfo("mono", "Launcher.exe " + program + ".exe 8");
@@ -43,6 +46,8 @@ namespace Tests
 						p.Kill();
 					Assert.True(p.HasExited && p.ExitCode == 0, program + " did not end by itself: " + output.Result);
 					Assert.DoesNotContain("SEVERE", File.ReadAllText(Path.Combine(dir, "express.log")));
+					foreach (string cache in saved)
+						Assert.True(File.Exists(Path.Combine(dir, "cache", cache + ".data")), program + " did not save " + cache);
 					return output.Result;
 				}
 			}
@@ -81,7 +86,8 @@ namespace Tests
 			try
 			{
 				RefreshChannelStatus();
-				Assert.StartsWith("Maps.Forms.MapRouteForm|", Start("Maps"));
+				// The location fields' last entries are saved as Maps ends.
+				Assert.StartsWith("Maps.Forms.MapRouteForm|", Start("Maps", "controlscache"));
 			}
 			finally
 			{

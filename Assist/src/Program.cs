@@ -29,6 +29,7 @@ namespace Assist
                 }
             }
 
+            RalleNix.Controls.DataEntry.RenderedControl.SaveCache();
             TaskManager.Stop();
             LogManager.getLogManager().Stop();
         }

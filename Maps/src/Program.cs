@@ -36,6 +36,7 @@ namespace Maps
                 }
             }
 
+            RalleNix.Controls.DataEntry.RenderedControl.SaveCache();
             TaskManager.Stop();
             LogManager.getLogManager().Stop();
         }

@@ -29,6 +29,7 @@ namespace News
                 }
             }
 
+            RalleNix.Controls.DataEntry.RenderedControl.SaveCache();
             TaskManager.Stop();
             LogManager.getLogManager().Stop();
         }
