@@ -531,19 +531,12 @@ namespace RalleNix.Controls.DataEntry
         }
 
         /// <summary>
-        /// The arrow keys are input keys, so they reach KeyDown rather than moving the focus.
+        /// The arrow keys (Left, Up, Right, Down) are input keys, so they reach KeyDown rather than
+        /// moving the focus.
         /// </summary>
         protected override bool IsInputKey(Keys keyData)
         {
-            switch (keyData)
-            {
-                case Keys.Up:
-                case Keys.Down:
-                case Keys.Left:
-                case Keys.Right:
-                    return true;
-            }
-            return base.IsInputKey(keyData);
+            return (keyData >= Keys.Left && keyData <= Keys.Down) || base.IsInputKey(keyData);
         }
 
         private void ExpressDateTimePicker_KeyDown(object sender, KeyEventArgs e)
