@@ -365,6 +365,13 @@ namespace Tests
 			history.Clear();
 			RenderedFieldCache.Instance.LoadHistory("maphistory", ref history);
 			Assert.DoesNotContain("1 Capitol Ave", history);
+			// A history longer than the count is cut back to it, the oldest entries first.
+			RenderedFieldCache fresh = (RenderedFieldCache)Activator.CreateInstance(typeof(RenderedFieldCache), true);
+			foreach (string entry in new string[] { "1 Main St", "2 Main St", "3 Main St" })
+				fresh.AppendHistory("maphistory", entry, 6);
+			Assert.True(fresh.AppendHistory("maphistory", "4 Main St", 2));
+			fresh.LoadHistory("maphistory", ref history);
+			Assert.Equal(new string[] { "4 Main St", "3 Main St" }, history);
 
 			// Leaving saves the last result; the next start shows it from the cache.
 			string cache = CacheFileTool.CalcCacheFileName("maps");

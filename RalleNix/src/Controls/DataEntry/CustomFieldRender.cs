@@ -119,7 +119,7 @@ namespace RalleNix.Controls.DataEntry
 				Items.Insert(0, newItem);
 
 				// Walks back from the end so the oldest entries for this control go first. nPos
-				// stays in place after a removal because the next item moves into that index.
+				// steps back after a removal too, as the items behind it have been looked at.
 				int nPos = Items.Count-1;
 				nCount++;
 
@@ -131,8 +131,7 @@ namespace RalleNix.Controls.DataEntry
 						Items.Remove(item);
 						nCount--;
 					}
-					else
-						nPos--;
+					nPos--;
 				}
 
 				return true;
