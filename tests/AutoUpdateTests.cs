@@ -230,6 +230,9 @@ namespace Tests
 			Assert.Equal(5, SportsCache.Instance.MLBTeamSchedules.Schedules["16"].Count);
 			Assert.NotEmpty(SportsCache.Instance.MLBWeeklyLite.PreviousDays);
 			Assert.NotEmpty(SportsCache.Instance.NASCAREvents.Events);
+			// The sports preferences announce as many categories as they list.
+			List<string> sports = ChannelManagement.GetChannelPreferences("SPORTS");
+			Assert.Equal("categories:=" + sports.FindAll(p => p.StartsWith("cat:=")).Count, sports.Find(p => p.StartsWith("categories:=")));
 
 			Call("SaveToCache");
 			foreach (string file in new string[] { "newsitems", "weather", "money", "sports_MLB", "sports_AUTO", "astrology", "travel" })

@@ -151,9 +151,9 @@ namespace RalleNix.Data
             }
              
 
-            // The count includes Scoreboard, but only four cat entries are listed below. For
-            // example, with SportsNews, FeaturesSports, Scoreboard and ReadRed all on, this writes
-            // "categories:=4" followed by three cat lines.
+            // The count must equal the number of cat lines added below. For example, with
+            // SportsNews, FeaturesSports, Scoreboard and ReadRed all on, this writes
+            // "categories:=4" followed by four cat lines.
             int num = 0;
             if (Instance.SportsNews)
                 num++;
@@ -175,6 +175,9 @@ namespace RalleNix.Data
 
             if (Instance.FeaturesSports)
                 prefs.Add("cat:=FEATURED");
+
+            if (Instance.Scoreboard)
+                prefs.Add("cat:=SCOREBOARD");
 
             if (Instance.ReadRed)
                 prefs.Add("cat:=REDSPORTS");
