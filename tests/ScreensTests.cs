@@ -216,6 +216,7 @@ namespace Tests
 				if (!picker.PreProcessMessage(ref down))
 					UI.Call(picker, "WndProc", down);
 				after = int.Parse(picker.Text.Substring(0, 2));
+				Assert.Equal(after, int.Parse(((ExpressDateTimePicker)picker).Value.ToString("hh")));
 				UI.Call(f, "menuCancel_Click", null, EventArgs.Empty);
 			});
 			Helper.ShowFenbenixSettingsForm(null);
@@ -609,7 +610,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void PluginsControlMovesAPluginToTheGridSlotChosen()
+		public void PluginsControlMovesAPluginToTheGridSlotChosenAndKeepsItsCacheLocation()
 		{
 			string order = ExpressSettings.ChannelOrder;
 			Control plugins = (Control)Activator.CreateInstance(typeof(Utility).Assembly.GetType("RalleNix.Forms.DraroDorPluginsControl"));
@@ -622,9 +623,12 @@ namespace Tests
 				Pick(rc, UI.Get<RenderedBase>(plugins, "rfGridLoc"), 2);
 				string[] was = order.Split(','), now = ExpressSettings.ChannelOrder.Split(',');
 				Assert.Equal(new string[] { was[2], was[1], was[0] }, new string[] { now[0], now[1], now[2] });
+				Pick(rc, UI.Get<RenderedBase>(plugins, "rfCacheLoc"), 1);
+				Assert.False(ExpressSettings.Instance.GetPlugin(0).DeviceCache);
 			}
 			finally
 			{
+				ExpressSettings.Instance.GetPlugin(0).DeviceCache = true;
 				host.Close();
 				ExpressSettings.ChannelOrder = order;
 			}

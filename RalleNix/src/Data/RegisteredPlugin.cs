@@ -212,6 +212,10 @@ namespace RalleNix.Data
         // "device".
         return (_Cache == String.Empty) || (_Cache == "device");
       }
+      set
+      {
+        _Cache = (value ? "device" : "card");
+      }
     }
 
     public string FormType

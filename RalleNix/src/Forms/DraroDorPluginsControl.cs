@@ -225,6 +225,12 @@ namespace RalleNix.Forms
 				// Persist it
 				ExpressSettings.ChannelOrder = strNew;
 			}
+			else if (e.Item.Name == "cacheloc")
+			{
+				ExpressComboBox cb = e.EditableControl as ExpressComboBox;
+				RegisteredPlugin plugin = ExpressSettings.Instance.GetPlugin(rfPlugins.IntFieldValue);
+				plugin.DeviceCache = (cb.SelectedIndex == 0);
+			}
 		}
 		/// <summary>
 		/// Refreshes every dependent field from the newly selected plugin, then repaints once.

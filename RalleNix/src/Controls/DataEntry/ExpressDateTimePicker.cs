@@ -207,7 +207,8 @@ namespace RalleNix.Controls.DataEntry
         {
             get
             {
-                return _Value;
+                // Read back from the parts, so edits made in the control are included.
+                return Utility.ParseDateTime(Text);
             }
             set
             {
