@@ -1,3 +1,4 @@
+using System.Drawing;
 using System.IO;
 using System.Text;
 using RalleNix.Data;
@@ -59,6 +60,18 @@ namespace Tests
 			Assert.True(cache.Load());
 			Assert.Equal(2, cache.TotalItems("T1"));
 			Assert.Equal("C", cache.GetItemsForCategory("T1").Find(i => i.Number == "8").Title);
+		}
+
+		[Fact]
+		public void EachLineBreakCountsOneLine()
+		{
+			using (Bitmap bmp = new Bitmap(1, 1))
+			using (Graphics g = Graphics.FromImage(bmp))
+			using (Font font = new Font(FontFamily.GenericSansSerif, 8))
+			{
+				Assert.Equal(2, Utility.CalcLinesRequiredForString(g, font, "one\ntwo", 200));
+				Assert.Equal(3, Utility.CalcLinesRequiredForString(g, font, "one\n\ntwo", 200));
+			}
 		}
 
 		[Fact]

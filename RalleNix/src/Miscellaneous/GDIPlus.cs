@@ -65,6 +65,9 @@ namespace RalleNix.Miscellaneous
 		public static extern bool DeleteDC(IntPtr hdc);
 
 		[DllImport("coredll.dll")]
+		public static extern bool DeleteObject(IntPtr hObject);
+
+		[DllImport("coredll.dll")]
 		public static extern int DrawText(IntPtr hdc, string lpString, int nCount, ref RECT lpRect, uint uFormat);
 
 		[DllImport("coredll.dll")]

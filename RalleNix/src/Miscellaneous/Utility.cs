@@ -753,17 +753,20 @@ namespace RalleNix.Miscellaneous
 				StringBuilder sb = new StringBuilder();
 				for (int i = 0; i < strTemp.Length; i++)
 				{
-					// An empty token ends the current line. If that line held text, an extra line
-					// is counted for the text after the break.
+					// An empty token ends the current line, or adds a blank line when the current
+					// line is empty, so each break counts one line.
 					if (strTemp[i].Equals(String.Empty))
 					{
 						if (sb.Length > 0)
 						{
 							lineCount++;
 						}
+						else
+						{
+							lineCount++;			// two chr-returns = one blank line
+						}
 						sb = new StringBuilder();
 						nLength = 0;						
-						lineCount++;			// two chr-returns = one blank line
 					}
 					else
 					{
@@ -1923,10 +1926,11 @@ namespace RalleNix.Miscellaneous
 
             int iHeight = GDIPlus.DrawText(hdcMem, text, text.Length, ref rectangle, flags);
 
-            // The old font is selected back before the memory DC is deleted, and the HDC is
-            // released, so g can be used again.
+            // The old font is selected back before the memory DC and the font handle are
+            // deleted, and the HDC is released, so g can be used again.
             GDIPlus.SelectObject(hdcMem, h);
             GDIPlus.DeleteDC(hdcMem);
+            GDIPlus.DeleteObject(fonthdl);
             g.ReleaseHdc(hdc);
 
             return new SizeF(width, iHeight);
