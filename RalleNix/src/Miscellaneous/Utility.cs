@@ -757,16 +757,9 @@ namespace RalleNix.Miscellaneous
 					// line is empty, so each break counts one line.
 					if (strTemp[i].Equals(String.Empty))
 					{
-						if (sb.Length > 0)
-						{
-							lineCount++;
-						}
-						else
-						{
-							lineCount++;			// two chr-returns = one blank line
-						}
 						sb = new StringBuilder();
 						nLength = 0;						
+						lineCount++;			// two chr-returns = one blank line
 					}
 					else
 					{
